@@ -995,9 +995,9 @@ namespace App.Controller
                 }
 
                 // First pass uses only the entered money. Its result is kept only when the balance
-                // label is hidden. dbBalanceAmount is passed by ref and is only shown after the
+                // label is hidden. dbBalanceAmount is an out argument and is only shown after the
                 // second pass.
-                double dbAmount = meter.GetAmount(m_frmSellDef, dbSquare, dbStep, dbTotalSum, dbMoney, dbPrice1, dbPrice2, dbPrice3, ref dbBalanceAmount);
+                double dbAmount = meter.GetAmount(m_frmSellDef, dbSquare, dbStep, dbTotalSum, dbMoney, dbPrice1, dbPrice2, dbPrice3, out dbBalanceAmount);
 
                 // Rounded to a whole number with "F0". For example, 12.6 shows as "13".
                 m_frmSellDef.txtAmount.Text = dbAmount.ToString("F0").Trim(); //购气量健康卡去掉小数
@@ -1048,7 +1048,7 @@ namespace App.Controller
                     // shown is what money plus balance buys. It also fills dbBalanceAmount, which
                     // becomes the new balance. It overwrites the amount set just above, unrounded
                     // this time.
-                    dbAmount = meter.GetAmount(m_frmSellDef, dbSquare, dbStep, dbTotalSum, dbMoney + dbBalance, dbPrice1, dbPrice2, dbPrice3, ref dbBalanceAmount);
+                    dbAmount = meter.GetAmount(m_frmSellDef, dbSquare, dbStep, dbTotalSum, dbMoney + dbBalance, dbPrice1, dbPrice2, dbPrice3, out dbBalanceAmount);
                     m_frmSellDef.txtBalance.Text = dbBalanceAmount.ToString("F2");                        
                     m_frmSellDef.txtAmount.Text = dbAmount.ToString();
                 }

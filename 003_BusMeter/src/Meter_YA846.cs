@@ -12,7 +12,7 @@ namespace Bus.Meter
     /// <summary>
     /// 水表类型: YA846
     /// </summary>
-    public sealed class Meter_YA846 : Meter_Base
+    public class Meter_YA846 : Meter_Base
     {
         /// <summary>
         /// 设置价格参数视图窗体
@@ -85,8 +85,8 @@ namespace Bus.Meter
                 double dblTon1 = double.Parse(frmPriceDef.txtTon1.Text);
                 double dblTon2 = double.Parse(frmPriceDef.txtTon2.Text);
                 double dblPrice = double.Parse(frmPriceDef.txtPrice1.Text);
-                double dblPrice2 = double.Parse(frmPriceDef.txtPrice1.Text);
-                double dblPrice3 = double.Parse(frmPriceDef.txtPrice1.Text);
+                double dblPrice2 = double.Parse(frmPriceDef.txtPrice2.Text);
+                double dblPrice3 = double.Parse(frmPriceDef.txtPrice3.Text);
                 if (dblTon1 < 0 || dblTon2 < 0)
                 {
                     MessageBox.Show("阶限额不能小于0吨", "",

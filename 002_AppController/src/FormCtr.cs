@@ -1,0 +1,21 @@
+using System.Windows.Forms;
+
+namespace App.Controller
+{
+	/// <summary>
+	/// 窗体公共控制
+	/// </summary>
+	public sealed class FormCtr
+	{
+		/// <summary>
+		/// Gives a window of the program its common look: opened in the middle of the screen,
+		/// not maximizable, its background picture stretched over the whole window.
+		/// </summary>
+		public static void LoadSpecialEfficacy(Form frmForm)
+		{
+			frmForm.StartPosition = FormStartPosition.CenterScreen;
+			frmForm.MaximizeBox = false;
+			frmForm.BackgroundImageLayout = ImageLayout.Stretch;
+		}
+	}
+}

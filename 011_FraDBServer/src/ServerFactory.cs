@@ -1,0 +1,28 @@
+namespace Fra.DBServer
+{
+	/// <summary>
+	/// 数据库服务器工厂
+	/// </summary>
+	public sealed class ServerFactory
+	{
+		/// <summary>
+		/// A new, unconnected server object of the given engine.
+		/// </summary>
+		public static Server_Base CreateA(DbServerType eType)
+		{
+			if (eType == DbServerType.Access)
+			{
+				return new Server_Access();
+			}
+			return new Server_Sql();
+		}
+
+		/// <summary>
+		/// The database operations on the server's connection.
+		/// </summary>
+		public static DbOperate CreateB(Server_Base clsServer)
+		{
+			return new DbOperate(clsServer);
+		}
+	}
+}

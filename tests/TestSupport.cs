@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Bus.Entity;
+using Bus.Public;
+using Fra.DBServer;
+using Microsoft.Win32;
+using Xunit;
+
+namespace CommonCard.Tests
+{
+	/// <summary>
+	/// Answers the message boxes and drives the dialogs that the code under test opens modally:
+	/// a WinForms timer on the test thread finds them among the open forms.
+	/// </summary>
+	public sealed class Ui : IDisposable
+	{
+		public readonly List<string> Messages = new List<string>();
+		private readonly Queue<DialogResult> m_Answers = new Queue<DialogResult>();
+		private readonly List<KeyValuePair<Type, Action<Form>>> m_Handlers = new List<KeyValuePair<Type, Action<Form>>>();
+		private readonly HashSet<Form> m_Seen = new HashSet<Form>();
+		private readonly Timer m_Timer = new Timer();
+
+		public Ui()
+		{
+			m_Timer.Interval = 30;
+			m_Timer.Tick += Tick;
+			m_Timer.Start();
+		}
+
+		/// <summary>Answers for the next message boxes, in order; Yes after them.</summary>
+		public Ui Answer(params DialogResult[] answers)
+		{
+			foreach (DialogResult answer in answers) m_Answers.Enqueue(answer);
+			return this;
+		}
+
+		/// <summary>Runs the action once on the next form of that type that opens.</summary>
+		public Ui On<T>(Action<T> action) where T : Form
+		{
+			m_Handlers.Add(new KeyValuePair<Type, Action<Form>>(typeof(T), f => action((T)f)));
+			return this;
+		}
+
+		public bool Saw(string sText)
+		{
+			return Messages.Any(m => m.Contains(sText));
+		}
+
+		private void Tick(object sender, EventArgs e)
+		{
+			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+			{
+				if (!form.Visible || m_Seen.Contains(form)) continue;
+				if (form.GetType().Name == "MessageBoxForm")
+				{
+					m_Seen.Add(form);
+					Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+					form.DialogResult = m_Answers.Count > 0 ? m_Answers.Dequeue() : DialogResult.Yes;
+					return;
+				}
+				int i = m_Handlers.FindIndex(h => h.Key == form.GetType());
+				if (i >= 0)
+				{
+					m_Seen.Add(form);
+					Action<Form> action = m_Handlers[i].Value;
+					m_Handlers.RemoveAt(i);
+					action(form);
+					return;
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			m_Timer.Stop();
+			m_Timer.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// A database of its own for one test (MariaDB, or a SQLite file), with its own system ini,
+	/// registry key and card folder, the administrator logged in; all removed afterwards.
+	/// </summary>
+	public sealed class TestDb : IDisposable
+	{
+		public readonly string Dir = Path.Combine(Path.GetTempPath(), "cc-" + Guid.NewGuid().ToString("N").Substring(0, 10));
+		public readonly DbServerType Type;
+		public readonly string Name;
+
+		public TestDb(DbServerType eType = DbServerType.Sql)
+		{
+			Type = eType;
+			Directory.CreateDirectory(Dir);
+			Name = "cc_test_" + Path.GetFileName(Dir).Substring(3);
+			FileOper.SysFileName = Name + ".ini";
+			FileOper.RegKeyName = @"SOFTWARE\CommonCardTest\" + Name;
+			Environment.SetEnvironmentVariable("COMMONCARD_CARD_DIR", Path.Combine(Dir, "cards"));
+			Environment.SetEnvironmentVariable("COMMONCARD_PRINTER_DIR", Path.Combine(Dir, "printer"));
+			Directory.CreateDirectory(Path.Combine(Dir, "cards"));
+			if (eType == DbServerType.Sql)
+			{
+				Assert.True(DBOper.CreateDatabase("localhost", "3306", Name, "root", "", true, true, Dir + "/"));
+			}
+			else
+			{
+				DBOper.Server = ServerFactory.CreateA(DbServerType.Access);
+				DBOper.DatabaseName = Path.Combine(Dir, "TMWE_DB.mdb");
+				DBOper.FullBackupName = Path.Combine(Dir, "TMWE_DB_Full.mdb");
+				DBOper.DiffBackupName = Path.Combine(Dir, "TMWE_DB_Diff.mdb");
+				File.WriteAllBytes(DBOper.DatabaseName, new byte[0]);
+				DBOper.Server.ConnectDataBase("", DBOper.DatabaseName, "", "", true);
+				Assert.True(DBOper.UpgradeDatabase(DbServerType.Access));
+			}
+			DBOper.IsServer = false;
+			OperatorEntityCtr.CurOperator = OperatorEntityCtr.NameToEntity("admin");
+		}
+
+		public DbOperate Db
+		{
+			get { return ServerFactory.CreateB(DBOper.Server); }
+		}
+
+		/// <summary>The first column of the first row, or null.</summary>
+		public string Value(string sSql, params object[] values)
+		{
+			return Db.QueryValue(sSql, null, values);
+		}
+
+		public string CardFile(int iPort = 0)
+		{
+			return Dev.Reader.CardReader.CardFile(iPort);
+		}
+
+		public void Dispose()
+		{
+			foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+			if (Type == DbServerType.Sql) Db.Execute("drop database if exists " + Name);
+			DBOper.Server.DisconnectDataBase();
+			Registry.LocalMachine.DeleteSubKeyTree(FileOper.RegKeyName, false);
+			File.Delete(Fra.Files.FileOperate.GetApplicationDir() + FileOper.SysFileName);
+			Directory.Delete(Dir, true);
+		}
+	}
+}

@@ -115,12 +115,12 @@ namespace CommonCard.Tests
 				ctr.AccountKindDef.cboMeterKind.SelectedIndex = ctr.AccountKindDef.cboMeterKind.Items.IndexOf("YA846");
 				Assert.Equal("9999", ctr.AccountKindDef.txtLimitAmount.Text);
 				ctr.AccountKindDef.txtName.Text = "Water";
-				ctr.AccountKindDef.txtStoredAmount.Text = "5.6";
+				Ui.Type(ctr.AccountKindDef.txtStoredAmount, "5.6");
 				ctr.AccountKindDef.btnOk.PerformClick();
 				Assert.True(ui.Saw(Res.ReadFile("frmAccountDef", "Message10")));
 				Assert.Equal("1", t.Value("select AK_Block from AccountKind where AK_Name = 'Water' and AK_MeterId = 1"));
 				Assert.Equal("87654321", t.Value("select AK_SysPsw from AccountKind where AK_Name = 'Water'"));
-				// The meter keeps whole amounts: 5.6 is refused as typed and saved as 5.
+				// The meter keeps whole amounts: the 6 after the separator is refused as typed.
 				Assert.Equal("5", t.Value("select AK_StoredAmount from AccountKind where AK_Name = 'Water'"));
 				Assert.Equal("9", t.Value("select OL_DetailKind from OperatorLog"));
 

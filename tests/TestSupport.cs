@@ -45,6 +45,19 @@ namespace CommonCard.Tests
 			return this;
 		}
 
+		/// <summary>Types the text key by key: the box's KeyPress handlers may drop keys.</summary>
+		public static void Type(TextBox txtBox, string sText)
+		{
+			txtBox.Text = "";
+			MethodInfo miKeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (char c in sText)
+			{
+				KeyPressEventArgs e = new KeyPressEventArgs(c);
+				miKeyPress.Invoke(txtBox, new object[] { e });
+				if (!e.Handled && e.KeyChar != '\0') txtBox.Text += e.KeyChar;
+			}
+		}
+
 		public bool Saw(string sText)
 		{
 			return Messages.Any(m => m.Contains(sText));
@@ -68,7 +81,9 @@ namespace CommonCard.Tests
 					m_Seen.Add(form);
 					Action<Form> action = m_Handlers[i].Value;
 					m_Handlers.RemoveAt(i);
-					action(form);
+					// Run after the tick: a timer does not tick again while its handler runs, and
+					// the action may open message boxes that need answering.
+					form.BeginInvoke((MethodInvoker)(() => action(form)));
 					return;
 				}
 			}
@@ -128,6 +143,17 @@ namespace CommonCard.Tests
 		public string Value(string sSql, params object[] values)
 		{
 			return Db.QueryValue(sSql, null, values);
+		}
+
+		/// <summary>The first column of every row, joined by commas.</summary>
+		public string Values(string sSql, params object[] values)
+		{
+			List<string> lstValues = new List<string>();
+			using (System.Data.Common.DbDataReader dr = Db.Query(sSql, values))
+			{
+				while (dr.Read()) lstValues.Add(dr[0].ToString());
+			}
+			return string.Join(",", lstValues);
 		}
 
 		public string CardFile(int iPort = 0)

@@ -37,7 +37,7 @@ namespace App.Controller
 			m_frmAccountDef.cboMeterKind.SelectedIndexChanged += new EventHandler(cboMeterKind_SelectedIndexChanged);
 			foreach (TextBox txtBox in AmountBoxes())
 			{
-				txtBox.TextChanged += new EventHandler(txtAmount_TextChanged);
+				txtBox.KeyPress += new KeyPressEventHandler(txtAmount_KeyPress);
 			}
 		}
 
@@ -177,20 +177,21 @@ namespace App.Controller
 		}
 
 		/// <summary>
-		/// A key the meter refuses for that box (too many decimals, not a number) is taken back.
+		/// Amounts take digits and one separator; a key the meter refuses for that box (one
+		/// decimal too many) is dropped.
 		/// </summary>
-		private void txtAmount_TextChanged(object sender, EventArgs e)
+		private void txtAmount_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			TextBox txtBox = (TextBox)sender;
-			double dValue;
-			if (m_frmAccountDef.cboMeterKind.SelectedIndex < 0 || txtBox.Text.Length == 0)
+			if (e.KeyChar == '\b')
 			{
 				return;
 			}
-			if (!double.TryParse(txtBox.Text, out dValue) || !GetMeter().CheckInputKey(m_frmAccountDef, txtBox))
+			if ((!char.IsDigit(e.KeyChar) && e.KeyChar != '.' && e.KeyChar != ',')
+				|| (!char.IsDigit(e.KeyChar) && txtBox.Text.IndexOfAny(new char[] { '.', ',' }) >= 0)
+				|| (m_frmAccountDef.cboMeterKind.SelectedIndex >= 0 && !GetMeter().CheckInputKey(m_frmAccountDef, txtBox)))
 			{
-				txtBox.Text = txtBox.Text.Substring(0, txtBox.Text.Length - 1);
-				txtBox.SelectionStart = txtBox.Text.Length;
+				e.Handled = true;
 			}
 		}
 

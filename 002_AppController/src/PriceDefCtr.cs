@@ -38,7 +38,7 @@ namespace App.Controller
 			m_frmPriceDef.btnCancel.Click += new EventHandler(btnCancel_Click);
 			foreach (TextBox txtBox in NumberBoxes())
 			{
-				txtBox.TextChanged += new EventHandler(txtNumber_TextChanged);
+				txtBox.KeyPress += new KeyPressEventHandler(txtNumber_KeyPress);
 			}
 		}
 
@@ -223,15 +223,21 @@ namespace App.Controller
 		}
 
 		/// <summary>
-		/// A key the meter refuses for that box (too many decimals) is taken back.
+		/// Numbers take digits and one separator; a key the meter refuses for that box (one
+		/// decimal too many) is dropped.
 		/// </summary>
-		private void txtNumber_TextChanged(object sender, EventArgs e)
+		private void txtNumber_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			TextBox txtBox = (TextBox)sender;
-			if (txtBox.Text.Length > 0 && m_frmPriceDef.Visible && !GetMeter().CheckInputKey(m_frmPriceDef, txtBox))
+			if (e.KeyChar == '\b')
 			{
-				txtBox.Text = txtBox.Text.Substring(0, txtBox.Text.Length - 1);
-				txtBox.SelectionStart = txtBox.Text.Length;
+				return;
+			}
+			if ((!char.IsDigit(e.KeyChar) && e.KeyChar != '.' && e.KeyChar != ',')
+				|| (!char.IsDigit(e.KeyChar) && txtBox.Text.IndexOfAny(new char[] { '.', ',' }) >= 0)
+				|| !GetMeter().CheckInputKey(m_frmPriceDef, txtBox))
+			{
+				e.Handled = true;
 			}
 		}
 

@@ -23,6 +23,7 @@ namespace CommonCard.Tests
 		private readonly List<KeyValuePair<Type, Action<Form>>> m_Handlers = new List<KeyValuePair<Type, Action<Form>>>();
 		private readonly HashSet<Form> m_Seen = new HashSet<Form>();
 		private readonly Timer m_Timer = new Timer();
+		private Exception m_Failure;
 
 		public Ui()
 		{
@@ -58,6 +59,12 @@ namespace CommonCard.Tests
 			}
 		}
 
+		/// <summary>Raises KeyUp on the box, as a key released in it does.</summary>
+		public static void KeyUp(Control ctlControl)
+		{
+			typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ctlControl, new object[] { new KeyEventArgs(Keys.None) });
+		}
+
 		public bool Saw(string sText)
 		{
 			return Messages.Any(m => m.Contains(sText));
@@ -83,7 +90,19 @@ namespace CommonCard.Tests
 					m_Handlers.RemoveAt(i);
 					// Run after the tick: a timer does not tick again while its handler runs, and
 					// the action may open message boxes that need answering.
-					form.BeginInvoke((MethodInvoker)(() => action(form)));
+					form.BeginInvoke((MethodInvoker)(() =>
+					{
+						try
+						{
+							action(form);
+						}
+						catch (Exception exc)
+						{
+							// Reported when the test ends; the dialog is closed so the test goes on.
+							m_Failure = m_Failure ?? exc;
+							form.Close();
+						}
+					}));
 					return;
 				}
 			}
@@ -93,6 +112,7 @@ namespace CommonCard.Tests
 		{
 			m_Timer.Stop();
 			m_Timer.Dispose();
+			if (m_Failure != null) throw new Exception("A dialog's script failed: " + m_Failure.Message, m_Failure);
 		}
 	}
 
@@ -159,6 +179,14 @@ namespace CommonCard.Tests
 		public string CardFile(int iPort = 0)
 		{
 			return Dev.Reader.CardReader.CardFile(iPort);
+		}
+
+		/// <summary>The card in the reader, read through the card system of the meters.</summary>
+		public Bus.Entity.CardEntity ReadCard()
+		{
+			Bus.Entity.CardEntity clsCard = new Bus.Entity.CardEntity();
+			Assert.True(Bus.Card.CardFactory.Create(1).ReadCardData(ref clsCard));
+			return clsCard;
 		}
 
 		public void Dispose()

@@ -179,9 +179,8 @@ namespace App.Controller
                         if (dr["TotalChargeAmount"].ToString().Length > 0)
                         {
                             dbTotalChargeAmount = double.Parse(dr["TotalChargeAmount"].ToString());
-                            // A direct cast, so count(*) must come back as Int32 from the
-                            // provider.
-                            iTotalChargeCount = (int)dr["TotalChargeCount"];
+                            // count(*) comes back as a 64-bit integer, so it is converted.
+                            iTotalChargeCount = Convert.ToInt32(dr["TotalChargeCount"]);
                         }
                     }
                 }

@@ -20,7 +20,7 @@ namespace CommonCard.Tests
 	{
 		public readonly List<string> Messages = new List<string>();
 		private readonly Queue<DialogResult> m_Answers = new Queue<DialogResult>();
-		private readonly List<KeyValuePair<Type, Action<Form>>> m_Handlers = new List<KeyValuePair<Type, Action<Form>>>();
+		private readonly List<KeyValuePair<string, Action<Form>>> m_Handlers = new List<KeyValuePair<string, Action<Form>>>();
 		private readonly HashSet<Form> m_Seen = new HashSet<Form>();
 		private readonly Timer m_Timer = new Timer();
 		private Exception m_Failure;
@@ -42,7 +42,13 @@ namespace CommonCard.Tests
 		/// <summary>Runs the action once on the next form of that type that opens.</summary>
 		public Ui On<T>(Action<T> action) where T : Form
 		{
-			m_Handlers.Add(new KeyValuePair<Type, Action<Form>>(typeof(T), f => action((T)f)));
+			return On(typeof(T).Name, f => action((T)f));
+		}
+
+		/// <summary>Runs the action once on the next form whose type has that name.</summary>
+		public Ui On(string sTypeName, Action<Form> action)
+		{
+			m_Handlers.Add(new KeyValuePair<string, Action<Form>>(sTypeName, action));
 			return this;
 		}
 
@@ -82,7 +88,7 @@ namespace CommonCard.Tests
 					form.DialogResult = m_Answers.Count > 0 ? m_Answers.Dequeue() : DialogResult.Yes;
 					return;
 				}
-				int i = m_Handlers.FindIndex(h => h.Key == form.GetType());
+				int i = m_Handlers.FindIndex(h => h.Key == form.GetType().Name);
 				if (i >= 0)
 				{
 					m_Seen.Add(form);

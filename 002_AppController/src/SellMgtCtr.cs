@@ -24,6 +24,7 @@ namespace App.Controller
 			m_frmSellMgt.Load += new EventHandler(m_frmSellMgt_Load);
 			m_frmSellMgt.btnCharge.Click += new EventHandler(btnCharge_Click);
 			m_frmSellMgt.btnFreeCharge.Click += new EventHandler(btnFreeCharge_Click);
+			m_frmSellMgt.btnCardDef.Click += new EventHandler(btnCardDef_Click);
 			m_frmSellMgt.btnDeviceMgt.Click += new EventHandler(btnDeviceMgt_Click);
 			m_frmSellMgt.btnReturn.Click += new EventHandler(btnReturn_Click);
 		}
@@ -63,6 +64,12 @@ namespace App.Controller
 		{
 			SellDefCtr clsSellDefCtr = new FreeChargeCtr();
 			clsSellDefCtr.SellDefForm.ShowDialog();
+		}
+
+		private void btnCardDef_Click(object sender, EventArgs e)
+		{
+			CardDefCtr clsCardDefCtr = new CardDefCtr();
+			clsCardDefCtr.CardDefForm.ShowDialog();
 		}
 
 		private void btnDeviceMgt_Click(object sender, EventArgs e)

@@ -6,6 +6,9 @@ using Fra.Files;
 using App.View;
 using Bus.Entity;
 using Bus.Public;
+using App.Controller;
+using Bus.Meter;
+using grproLib;
 
 namespace Bus.Customer
 {
@@ -72,7 +75,54 @@ namespace Bus.Customer
 		/// </summary>
 		public virtual void PrintInvoice(int iUserId, int iPriceId, int iAccountKindId, long lDetailId, bool bPrintAgain)
 		{
-			throw new NotImplementedException();
+			GridppReport clsReport = new GridppReport();
+			int iAccountId = -1;
+			Meter_Base clsMeter = null;
+			clsReport.SetValue(m_clsIniFile.ReadFile("Invoice", "Title").Trim(),
+				m_clsIniFile.ReadFile("Invoice", bPrintAgain ? "Reprint" : "Original").Trim());
+			using (DbDataReader dr = m_clsDbOperate.Query("select * from UserInfo, AccountKind, Price where U_Id = @p0 and AK_Id = @p1 and P_Id = @p2",
+				iUserId, iAccountKindId, iPriceId))
+			{
+				if (dr.Read())
+				{
+					AddValue(clsReport, "UserInfo", "U_Id", ((int)dr["U_Id"]).ToString("D8"));
+					AddValue(clsReport, "UserInfo", "U_Name", dr["U_Name"].ToString().Trim());
+					AddValue(clsReport, "UserInfo", "U_Address", dr["U_Address"].ToString().Trim());
+					AddValue(clsReport, "Price", "P_AccKindId", dr["AK_Name"].ToString().Trim());
+					clsMeter = MeterFactoty.Create((int)dr["AK_MeterId"]);
+					AddValue(clsReport, "Account", "AC_PriceId", dr["P_Name"].ToString().Trim());
+					AddValue(clsReport, "Price", "P_Price1", double.Parse(dr["P_Price1"].ToString()).ToString());
+				}
+			}
+			using (DbDataReader dr = m_clsDbOperate.Query("select * from Detail, DetailKind, Account, Operator where D_Id = @p0"
+				+ " and D_KindId = DK_Id and D_AccountId = AC_Id and D_OperatorId = O_Id", lDetailId))
+			{
+				if (dr.Read())
+				{
+					iAccountId = (int)dr["AC_Id"];
+					AddValue(clsReport, "Account", "AC_MeterNo", dr["AC_MeterNo"].ToString());
+					AddValue(clsReport, "Detail", "D_HappenDate", dr["D_HappenDate"].ToString());
+					AddValue(clsReport, "Detail", "D_KindId", dr["DK_Name"].ToString().Trim());
+					// The meter of the account kind writes its amounts and names their unit.
+					AddValue(clsReport, "Detail", "D_ChargeAmount", clsMeter.FormatAmount(double.Parse(dr["D_ChargeAmount"].ToString())) + clsMeter.GetUnits());
+					AddValue(clsReport, "Detail", "D_ChargeMoney", double.Parse(dr["D_ChargeMoney"].ToString()).ToString("F2")
+						+ m_clsIniFile.ReadFile("Units", "Units1").Trim());
+					AddValue(clsReport, "Detail", "D_Balance", double.Parse(dr["D_Balance"].ToString()).ToString("F2"));
+					AddValue(clsReport, "Detail", "D_SavingNo", dr["D_SavingNo"].ToString());
+					AddValue(clsReport, "Invoice", "Operator", dr["O_Name"].ToString().Trim());
+				}
+			}
+			PrintViewCtr clsPrintViewCtr = new PrintViewCtr(clsReport);
+			clsPrintViewCtr.AccountId = iAccountId;
+			clsPrintViewCtr.PrintViewForm.ShowDialog();
+		}
+
+		/// <summary>
+		/// Sets a receipt value under its caption from the resource ini.
+		/// </summary>
+		private void AddValue(GridppReport clsReport, string sSection, string sKey, string sValue)
+		{
+			clsReport.SetValue(m_clsIniFile.ReadFile(sSection, sKey).Trim(), sValue);
 		}
 	}
 }

@@ -28,15 +28,6 @@ namespace grproLib
         }
 
         /// <summary>
-        /// The value set under a name, or "" when none was set.
-        /// </summary>
-        public string GetValue(string sName)
-        {
-            int i = m_lstValues.FindIndex(x => x.Key == sName);
-            return i >= 0 ? m_lstValues[i].Value : "";
-        }
-
-        /// <summary>
         /// The values as "name: value" lines.
         /// </summary>
         public string ToText()

@@ -153,21 +153,54 @@ namespace CommonCard.Tests
 		[Fact]
 		public void Start_OnAnEmptyDatabaseFileUpgradesItThenStopsAtTheLicence()
 		{
+			StartUnregistered(ui => ui.On<App.View.frmRegister>(f => f.btnExit.PerformClick()), saMessages =>
+			{
+				Assert.Equal(new[] { Res.ReadFile("frmRegister", "Message5") }, saMessages);
+				Assert.Equal("7", ServerFactory.CreateB(DBOper.Server).QueryValue("select count(*) from MeterKind", ""));
+				Assert.Equal("V1.4", new IniFile(FileOperate.GetApplicationDir() + FileOper.SysFileName).ReadFile("SystemInfo", "VerInfo"));
+			});
+		}
+
+		[Fact]
+		public void Start_ClosingTheRegistrationDialogOtherwiseThanByItsButtonsEndsTheStart()
+		{
+			bool bLogin = false;
+			// A refused code first: the close after it must still end the start. Were the start to go
+			// on, a second dialog (expired) and the login would open.
+			StartUnregistered(ui => ui.On<App.View.frmRegister>(f =>
+				{
+					f.txtRegister.Text = "0123456789ABCDEF00001234";
+					f.btnOk.PerformClick();
+					f.Close();
+				}).On<App.View.frmRegister>(f => f.Close()).On<App.View.frmLogin>(f => { bLogin = true; f.Close(); }),
+				saMessages =>
+				{
+					Assert.Equal(new[] { Res.ReadFile("frmRegister", "Message5"), Res.ReadFile("frmRegister", "Message3") }, saMessages);
+					Assert.False(bLogin);
+				});
+		}
+
+		/// <summary>
+		/// Runs Main on an empty database file with nothing registered, the dialogs driven by the
+		/// script; the check gets the messages shown once Main has returned.
+		/// </summary>
+		private static void StartUnregistered(Action<Ui> script, Action<string[]> check)
+		{
 			string sMdb = FileOperate.GetApplicationDir() + "TMWE_DB.mdb";
 			FileOper.SysFileName = "cc_start_" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".ini";
 			FileOper.RegKeyName = @"SOFTWARE\CommonCardTest\" + Path.GetFileNameWithoutExtension(FileOper.SysFileName);
 			File.WriteAllBytes(sMdb, new byte[0]);
 			try
 			{
+				string[] saMessages;
 				using (Ui ui = new Ui())
 				{
-					ui.On<App.View.frmRegister>(f => f.btnExit.PerformClick());
+					script(ui);
 					typeof(MainCtr).Assembly.GetType("App.CommonCard.CommonCard")
 						.GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-					Assert.Equal(new[] { Res.ReadFile("frmRegister", "Message5") }, ui.Messages.ToArray());
+					saMessages = ui.Messages.ToArray();
 				}
-				Assert.Equal("7", ServerFactory.CreateB(DBOper.Server).QueryValue("select count(*) from MeterKind", ""));
-				Assert.Equal("V1.4", new IniFile(FileOperate.GetApplicationDir() + FileOper.SysFileName).ReadFile("SystemInfo", "VerInfo"));
+				check(saMessages);
 			}
 			finally
 			{

@@ -8,7 +8,8 @@ namespace Bus.Public
 {
 	/// <summary>
 	/// The licence checks at start-up, on what RegisterWizardCtr stores under the program's
-	/// registry key: RegCode (16 hex digits) and CustomCode (the customer's 8 digits).
+	/// registry key: RegCode (16 hex digits) and CustomCode (the customer's code; "00000000" is
+	/// none).
 	/// </summary>
 	public sealed class RegistOper
 	{
@@ -29,7 +30,7 @@ namespace Bus.Public
 		{
 			string sRegCode = RegEdit.ReadLocalMachine(FileOper.RegKeyName, "RegCode", "").Trim();
 			string sCustomCode = RegEdit.ReadLocalMachine(FileOper.RegKeyName, "CustomCode", "00000000").Trim();
-			if (sRegCode.Length != 16 || sCustomCode.Length != 8 || sCustomCode == "00000000")
+			if (sRegCode.Length != 16 || sCustomCode == "00000000")
 			{
 				return false;
 			}

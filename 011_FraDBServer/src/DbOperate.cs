@@ -108,7 +108,7 @@ namespace Fra.DBServer
 		/// </summary>
 		public long GetMaxValue(string sTable, string sField, long lStart)
 		{
-			object objValue = CreateCommand("select max(" + sField + ") from " + sTable + " where " + sField + " >= " + lStart).ExecuteScalar();
+			object objValue = CreateCommand("select max(" + sField + ") from " + sTable + " where " + sField + " >= @p0", new object[] { lStart }).ExecuteScalar();
 			return (objValue == null || objValue is DBNull) ? lStart : Convert.ToInt64(objValue);
 		}
 

@@ -40,6 +40,13 @@ namespace CommonCard.Tests
 					sShown = f.grvPrintView.Text;
 					f.btnPrint.PerformClick();
 					f.sdlgExcel.FileName = sExport;
+					// A file that another program holds open is not written; the screen says so.
+					using (new FileStream(sExport, FileMode.Create, FileAccess.Write, FileShare.None))
+					{
+						ui.On("DialogForm", d => ((Button)d.AcceptButton).PerformClick());
+						f.btnExcel.PerformClick();
+					}
+					Assert.Contains(sExport, ui.Messages.Last());
 					ui.On("DialogForm", d => ((Button)d.AcceptButton).PerformClick());
 					f.btnExcel.PerformClick();
 					f.btnReturn.PerformClick();

@@ -78,6 +78,8 @@ namespace CommonCard.Tests
 
 		private void Tick(object sender, EventArgs e)
 		{
+			// A dialog that has closed may be shown again (a file dialog is), and is then new.
+			m_Seen.RemoveWhere(f => !f.Visible);
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
 			{
 				if (!form.Visible || m_Seen.Contains(form)) continue;

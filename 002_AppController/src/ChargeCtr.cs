@@ -142,7 +142,7 @@ namespace App.Controller
                     m_clsDbOperate.ToDbString(m_frmSellDef.cboPriceKind.Text.Trim()), "-1"));
 
                 // The window runs from the first of this month to the first of next month, e.g. a
-                // sale on 2 March sums records from 1 March 00:00 up to and including 1 April
+                // sale on 2 March sums records from 1 March 00:00 up to but not including 1 April
                 // 00:00.
                 string sDateB = DateTime.Now.ToString("yyyy-MM").Trim() + "-01 00:00:00";
                 string sDateE = DateTime.Now.AddMonths(1).ToString("yyyy-MM").Trim() + "-01 00:00:00";
@@ -162,7 +162,7 @@ namespace App.Controller
                     new string[] { "Detail", "Account", "Price", "DetailKind" },
                     new string[] { "sum(D_ChargeMoney) As TotalChargeMoney" },
                     new string[] { "D_KindId", "D_AccountId", "AC_PriceId", "AC_UserId", "P_AccKindId", "D_HappenDate", "D_HappenDate", "D_KindId" },
-                    new string[] { "=", "=", "=", "=", "=", ">=", "<=", "in" },
+                    new string[] { "=", "=", "=", "=", "=", ">=", "<", "in" },
                     new string[] { "DK_Id", "AC_Id", "P_Id", iUserId.ToString(), iAccKind.ToString(), 
                         m_clsDbOperate.ToDbDateTime(sDateB), m_clsDbOperate.ToDbDateTime(sDateE), "(13,14,23)" },
                     new string[] { "and", "and", "and", "and", "and", "and", "and", "" },

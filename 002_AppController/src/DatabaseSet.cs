@@ -59,6 +59,7 @@ namespace App.Controller
             m_frmDatabaseSet.Load += new EventHandler(m_frmDatabaseSet_Load);
             m_frmDatabaseSet.btnBrowse.Click += new EventHandler(btnBrowse_Click);
             m_frmDatabaseSet.chkIsServer.CheckedChanged += new EventHandler(chkIsServer_CheckedChanged);
+            m_frmDatabaseSet.FormClosed += new FormClosedEventHandler(m_frmDatabaseSet_FormClosed);
         }
 
         /// <summary>
@@ -117,8 +118,8 @@ namespace App.Controller
             m_frmDatabaseSet.chkIsServer.Text = m_clsIniFile.ReadFile("frmDatabaseSet", "chkIsServer").Trim();
         }
         /// <summary>
-        /// Rejects an empty server, database, user or database path, in that order, with one
-        /// message each. An empty password and an empty port are allowed.
+        /// Rejects an empty server, database, user or, on the server, database path, in that
+        /// order, with one message each. An empty password and an empty port are allowed.
         /// </summary>
         protected virtual bool CheckText()
         {
@@ -149,7 +150,7 @@ namespace App.Controller
                 return false;
             }
 
-            if (m_frmDatabaseSet.txtDatabasePath.Text.Trim().Length <= 0)
+            if (m_frmDatabaseSet.chkIsServer.Checked && m_frmDatabaseSet.txtDatabasePath.Text.Trim().Length <= 0)
             {
                 MessageBox.Show(m_clsIniFile.ReadFile("frmDatabaseSet", "Message8"),
                                 "",
@@ -204,6 +205,17 @@ namespace App.Controller
         {
             m_Result = DialogResult.Cancel;
             m_frmDatabaseSet.Close();
+        }
+
+        /// <summary>
+        /// The background image loaded on Load is released when the form closes.
+        /// </summary>
+        private void m_frmDatabaseSet_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            if (m_frmDatabaseSet.BackgroundImage != null)
+            {
+                m_frmDatabaseSet.BackgroundImage.Dispose();
+            }
         }
 
         /// <summary>

@@ -156,7 +156,7 @@ namespace App.Controller
 				{ 
 					if(this.m_frmMain.pnlMain.Controls[i]!=clsUserMgtCtr.UserMgtForm)
 					{
-						this.m_frmMain.pnlMain.Controls.RemoveAt(i);
+						this.m_frmMain.pnlMain.Controls[i].Dispose();
 					}
 				}
 			}
@@ -186,7 +186,7 @@ namespace App.Controller
 				{ 
 					if(this.m_frmMain.pnlMain.Controls[i]!=clsSellMgtCtr.SellMgtForm)
 					{
-						this.m_frmMain.pnlMain.Controls.RemoveAt(i);
+						this.m_frmMain.pnlMain.Controls[i].Dispose();
 					}
 				}
 			}
@@ -226,7 +226,7 @@ namespace App.Controller
 				{ 
 					if(this.m_frmMain.pnlMain.Controls[i]!=clsAccountMgtCtr.AccountMgtForm)
 					{
-						this.m_frmMain.pnlMain.Controls.RemoveAt(i);
+						this.m_frmMain.pnlMain.Controls[i].Dispose();
 					}
 				}
 			}
@@ -256,7 +256,7 @@ namespace App.Controller
 				{ 
 					if(this.m_frmMain.pnlMain.Controls[i]!=clsPriceMgtCtr.PriceMgtForm)
 					{
-						this.m_frmMain.pnlMain.Controls.RemoveAt(i);
+						this.m_frmMain.pnlMain.Controls[i].Dispose();
 					}
 				}
 			}
@@ -286,7 +286,7 @@ namespace App.Controller
 				{ 
 					if(this.m_frmMain.pnlMain.Controls[i]!=clsQueryMgtCtr.QueryMgtForm)
 					{
-						this.m_frmMain.pnlMain.Controls.RemoveAt(i);
+						this.m_frmMain.pnlMain.Controls[i].Dispose();
 					}
 				}
 			}
@@ -322,7 +322,7 @@ namespace App.Controller
 				{ 
 					if(this.m_frmMain.pnlMain.Controls[i]!=clsOperatorMgtCtr.OperMgtForm)
 					{
-						this.m_frmMain.pnlMain.Controls.RemoveAt(i);
+						this.m_frmMain.pnlMain.Controls[i].Dispose();
 					}
 				}
 			}

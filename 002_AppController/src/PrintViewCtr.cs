@@ -112,17 +112,27 @@ namespace App.Controller
         }
 
         /// <summary>
-        /// Exports to the file chosen in the save dialog. This handler has no try/catch, so an
-        /// export error is not caught here.
+        /// Exports to the file chosen in the save dialog. An export error, such as a file that is
+        /// open elsewhere, is shown and the preview stays open.
         /// </summary>
         private void btnExcel_Click(object sender, EventArgs e)
         {
-            if (m_frmPrintView.sdlgExcel.ShowDialog() == DialogResult.Cancel)
+            try
             {
-                return;
+                if (m_frmPrintView.sdlgExcel.ShowDialog() == DialogResult.Cancel)
+                {
+                    return;
+                }
+                string strExcelFileName = m_frmPrintView.sdlgExcel.FileName.Trim();
+                m_clsReport.ExportDirect(GRExportType.gretXLS, strExcelFileName, false, true);
             }
-            string strExcelFileName = m_frmPrintView.sdlgExcel.FileName.Trim();
-            m_clsReport.ExportDirect(GRExportType.gretXLS, strExcelFileName, false, true);
+            catch (Exception exc)
+            {
+                MessageBox.Show(exc.Message,
+                                "",
+                                MessageBoxButtons.OK,
+                                MessageBoxIcon.Error);
+            }
         }
 
         private void btnReturn_Click(object sender, EventArgs e)

@@ -76,6 +76,7 @@ namespace App.Controller
 			m_frmUserDef.txtPaperwork.KeyPress+=new KeyPressEventHandler(this.txtTextOk_KeyPress);
 			m_frmUserDef.txtRemark.KeyPress+=new KeyPressEventHandler(this.txtTextOk_KeyPress);
 			m_frmUserDef.txtStatus.KeyPress+=new KeyPressEventHandler(this.txtTextOk_KeyPress);
+			m_frmUserDef.FormClosed += new FormClosedEventHandler(this.m_frmUserDef_FormClosed);
 		}
 		#endregion
 		#region 保护方法
@@ -130,7 +131,7 @@ namespace App.Controller
 			userInfoEntity.AreaId				= m_iAreaId;
 			userInfoEntity.Name					= m_frmUserDef.txtName.Text.Trim();
 			userInfoEntity.Address				= m_frmUserDef.txtAddress.Text.Trim();
-			userInfoEntity.Square				= double.Parse(m_frmUserDef.txtSquare.Text.Trim()); 
+			userInfoEntity.Square				= double.Parse(m_frmUserDef.txtSquare.Text.Trim().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture); 
 			userInfoEntity.Phone				= m_frmUserDef.txtPhone.Text.Trim();
 			userInfoEntity.Paperwork			= m_frmUserDef.txtPaperwork.Text.Trim();
 			userInfoEntity.Remark				= m_frmUserDef.txtRemark.Text.Trim();
@@ -144,6 +145,14 @@ namespace App.Controller
 		protected void btnCancel_Click(object sender, System.EventArgs e)
 		{
 			this.m_frmUserDef.Close();
+		}
+		private void m_frmUserDef_FormClosed(object sender, FormClosedEventArgs e)
+		{
+			//释放背景图片
+			if (m_frmUserDef.BackgroundImage != null)
+			{
+				m_frmUserDef.BackgroundImage.Dispose();
+			}
 		}
 		protected void txtSquare_TextChanged(object sender, System.EventArgs e)
 		{
@@ -251,6 +260,7 @@ namespace App.Controller
 
 			this.m_frmUserDef.txtStatus.Text	= m_clsIniFile.ReadFile("UserKind", "Status1");
 			this.m_frmUserDef.cboArea.Enabled	= false;
+			this.m_frmUserDef.cboArea.Items.Clear();
 			this.m_frmUserDef.cboArea.Items.Add(AreaEntityCtr.IdToName(m_iAreaId).Trim());
 			this.m_frmUserDef.cboArea.SelectedIndex = 0;
 			this.m_frmUserDef.txtName.Text		= "";

@@ -115,6 +115,7 @@ namespace CommonCard.Tests
 				ctr.AccountKindDef.cboMeterKind.SelectedIndex = ctr.AccountKindDef.cboMeterKind.Items.IndexOf("YA846");
 				Assert.Equal("9999", ctr.AccountKindDef.txtLimitAmount.Text);
 				ctr.AccountKindDef.txtName.Text = "Water";
+				ctr.AccountKindDef.txtSysCode.Text = "1234";
 				Ui.Type(ctr.AccountKindDef.txtStoredAmount, "5.6");
 				ctr.AccountKindDef.btnOk.PerformClick();
 				Assert.True(ui.Saw(Res.ReadFile("frmAccountDef", "Message10")));
@@ -131,6 +132,15 @@ namespace CommonCard.Tests
 				ctrSecond.AccountKindDef.btnOk.PerformClick();
 				Assert.True(ui.Saw(Res.ReadFile("frmAccountDef", "Message15")));
 				Assert.Equal("1", t.Value("select count(*) from AccountKind"));
+
+				// The meters of a family that shares its system code offer the stored one, locked.
+				AccountKindEntityCtr.Insert(new AccountKindEntity { Id = 5, Name = "Gas", MeterId = 71, Block = 1, SysCode = 4321, SysPsw = 87654321 });
+				foreach (string sMeter in new[] { "DAE10", "R74X_YKT", "JWXComp" })
+				{
+					ctrSecond.AccountKindDef.cboMeterKind.SelectedIndex = ctrSecond.AccountKindDef.cboMeterKind.Items.IndexOf(sMeter);
+					Assert.Equal(sMeter == "JWXComp" ? "4321" : "1234", ctrSecond.AccountKindDef.txtSysCode.Text);
+					Assert.False(ctrSecond.AccountKindDef.txtSysCode.Enabled);
+				}
 			}
 		}
 

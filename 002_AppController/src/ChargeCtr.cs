@@ -361,15 +361,16 @@ namespace App.Controller
                 objDetailEntity = GetDetailEntity();
                 int ctRate = int.Parse(m_frmSellDef.txtCT.Text);// write ctrate to Detail table
                 objDetailEntity.CTRate = ctRate;
-                //得到要写入的信息
-                objCardEntity = objMeter.GetCardEntity(m_frmSellDef, objDetailEntity, objCardEntity.m_iMeterNo);
 
                 try
                 {
                     // The sale row and operator record are inserted inside this transaction before
                     // the card is written, so a card write that the clerk abandons rolls both
-                    // inserts back and no sale is recorded without credit on the card.
+                    // inserts back and no sale is recorded without credit on the card. The card
+                    // data is built inside it too, as a meter may update the account meanwhile.
                     DBOper.Server.Transaction = DBOper.Server.Conection.BeginTransaction();
+                    //得到要写入的信息
+                    objCardEntity = objMeter.GetCardEntity(m_frmSellDef, objDetailEntity, objCardEntity.m_iMeterNo);
 
                     DetailEntityCtr.Insert(objDetailEntity);
                     OperatorEntityCtr.Insert(OperatorEntityCtr.CurOperator.Id, objDetailEntity.KindId);

@@ -367,12 +367,8 @@ namespace App.Controller
                 clsDetailEntity0.ChargeAmount += double.Parse(m_frmSellDef.txtAmount.Text.Trim());
                 clsDetailEntity0.ChargeMoney += double.Parse(m_frmSellDef.txtMoney.Text.Trim());
                 clsDetailEntity0.NewFlag = true;
-                // This replaces the entity read from the card. Its meter number is passed on, so
-                // the data written goes back to the same meter.
-                clsCardEntity = clsMeterVariable.GetCardEntity(m_frmSellDef, clsDetailEntity0, clsCardEntity.m_iMeterNo);
-                // After the meter has built the card data, the write goes ahead only when this
-                // entity's KindId is 16. Any other value stops the grant before anything is saved
-                // or written.
+                // The write goes ahead only when this entity's KindId is 16. Any other value stops
+                // the grant before anything is saved or written.
                 if (clsDetailEntity0.KindId != 16)
                 {
                     System.Windows.Forms.MessageBox.Show(
@@ -388,6 +384,10 @@ namespace App.Controller
                     // card is written. The commit waits until the card write succeeds, so the
                     // database never shows a grant that is not on the card.
                     Bus.Public.DBOper.Server.Transaction = Bus.Public.DBOper.Server.Conection.BeginTransaction();
+                    // This replaces the entity read from the card. Its meter number is passed on,
+                    // so the data written goes back to the same meter. It is built inside the
+                    // transaction, as a meter may update the account meanwhile.
+                    clsCardEntity = clsMeterVariable.GetCardEntity(m_frmSellDef, clsDetailEntity0, clsCardEntity.m_iMeterNo);
                     Bus.Entity.DetailEntityCtr.Insert(clsDetailEntity);
                     Bus.Entity.OperatorEntityCtr.Insert(Bus.Entity.OperatorEntityCtr.CurOperator.Id, clsDetailEntity.KindId);
                     // The write is retried for as long as the operator answers Yes. Answering No

@@ -32,9 +32,8 @@ namespace Bus.Meter
             int index1 = txtTextBox.Text.IndexOf('.');
             int index2 = txtTextBox.Text.IndexOf(',');
             string str = "";
-            // With no separator, or with '.' as the first character and no ',', there are no
-            // decimals to count and the check returns false.
-            if (index1 <= 0 && index2 < 0)
+            // With no separator there are no decimals to count and the check returns false.
+            if (index1 < 0 && index2 < 0)
                 return false;
 
             if (index1 >= 0 && index2 < 0)

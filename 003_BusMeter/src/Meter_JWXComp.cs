@@ -183,11 +183,12 @@ namespace Bus.Meter
                 }
                 else
                 {
-                    // With no type 71 kind on file yet, a default password is offered and left
-                    // editable.
+                    // With no type 71 kind on file yet, a default password and code are offered
+                    // and left editable.
                     frmAccountDef.txtSysPsw.Text = "87654321";
                     frmAccountDef.txtSysPsw.PasswordChar = char.Parse("\0");
                     frmAccountDef.txtSysPsw.Enabled = true;
+                    frmAccountDef.txtSysCode.Text = "81";
                 }
             }
             // The block can be chosen only for a kind that is not yet saved. Once it exists, its
@@ -196,7 +197,6 @@ namespace Bus.Meter
             {
                 frmAccountDef.cboBlock.Enabled = true;
                 frmAccountDef.txtLimitAmount.Text = "6000";
-                frmAccountDef.txtSysCode.Text = "81";
                 frmAccountDef.txtName.Text = frmAccountDef.cboMeterKind.Text.Trim();
             }
             else
@@ -220,9 +220,8 @@ namespace Bus.Meter
             frmAccountDef.lblMaxAmount.Visible = false;
             frmAccountDef.lblMaxAmountUnits.Visible = false;
             frmAccountDef.txtMaxAmount.Visible = false;
-            // txtSysCode is re-enabled here even after the branch above disabled it, so the final
-            // state is always editable.
-            frmAccountDef.txtSysCode.Enabled = true;
+            // txtSysCode stays locked with the password while a type 71 kind shares them.
+            frmAccountDef.txtSysCode.Enabled = frmAccountDef.txtSysPsw.Enabled;
             frmAccountDef.cboMeterNum.Visible = false;
             frmAccountDef.lblMeterNum.Visible = false;
         }
@@ -426,11 +425,13 @@ namespace Bus.Meter
                 // The tons are the whole part of money over price. For example, with 100 tons
                 // already bought this year, money 50 and price 2, the check is 100 + 25 <= 180,
                 // and the result is 25 tons.
-                double d = double.Parse((((douMoney * 100) / (douP1 * 100))).ToString("F2"));
+                double d = double.Parse((((douMoney * 100) / (douP1 * 100))).ToString());
                 douTonT1 = (int)d;
             }
-            else if (douPrev + (douMoney * 100) / (douP1 * 100) <= dou2JieT)
+            else if (douMoney <= Math.Max(dou1JieT - douPrev, 0) * douP1 + (dou2JieT - Math.Max(douPrev, dou1JieT)) * douP2)
             {
+                // The money stays within tier 2 while it does not pay for tiers 1 and 2 at their
+                // own prices up to the tier 2 limit.
                 if (douPrev >= dou1JieT)
                 {
                     douTonT2 = (int)double.Parse(((douMoney * 100) / (douP2 * 100)).ToString());

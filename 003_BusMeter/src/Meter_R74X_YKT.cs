@@ -110,11 +110,12 @@ namespace Bus.Meter
                 }
                 else //新增
                 {
-                    // Only when no such kind exists is a default password offered, and it stays
-                    // editable.
+                    // Only when no such kind exists are a default password and code offered, and
+                    // they stay editable.
                     frmAccountDef.txtSysPsw.Text = "87654321";
                     frmAccountDef.txtSysPsw.PasswordChar = '\0';
                     frmAccountDef.txtSysPsw.Enabled = true;
+                    frmAccountDef.txtSysCode.Text = "7781";
                 }
             }
 
@@ -129,7 +130,6 @@ namespace Bus.Meter
                 frmAccountDef.cboBlock.Enabled = true;
 
                 frmAccountDef.txtLimitAmount.Text = "9999";
-                frmAccountDef.txtSysCode.Text = "7781";
                 frmAccountDef.txtName.Text = frmAccountDef.cboMeterKind.Text.Trim();
             }
 
@@ -150,9 +150,9 @@ namespace Bus.Meter
             frmAccountDef.lblMaxAmount.Visible = false;
             frmAccountDef.lblMaxAmountUnits.Visible = false;
             frmAccountDef.txtMaxAmount.Visible = false;
-            // The system code is re-enabled here for both the new and edit paths, which undoes the
-            // lock set above when a record was found.
-            frmAccountDef.txtSysCode.Enabled = true;
+            // The system code is editable exactly when the password is, that is, while no kind
+            // shares them yet.
+            frmAccountDef.txtSysCode.Enabled = frmAccountDef.txtSysPsw.Enabled;
             frmAccountDef.cboMeterNum.Visible = false;
             frmAccountDef.lblMeterNum.Visible = false;
 
@@ -537,8 +537,9 @@ namespace Bus.Meter
                 string[] fieldName4 = new string[5] { "and", "and", "and", "and", "" };
                 string[] fieldName5 = new string[5] { "=", "=", "=", "=", "=" };
                 int iTemp = int.Parse(this.m_clsDbOperate.GetFieldValue(fieldName1, "AC_Id", fieldName2, fieldName5, fieldName3, fieldName4, "-1"));
-                // The new end date is written to the account while the card entity is being built,
-                // before any card write happens.
+                // The new end date is written to the account while the card entity is being built.
+                // The sale screens build it inside their transaction, so a card write that fails
+                // rolls the date back with the sale.
                 this.m_clsDbOperate.UpdateRecord("Account", "AC_EndDate", this.m_clsDbOperate.ToDbDateTime(dtETime.ToString()), "AC_Id", "=", iTemp.ToString());
 
 

@@ -110,9 +110,6 @@ namespace Bus.Meter
                         return false;
                     }    
                 }
-                //将设置的阶门限保存在配置文件中
-                m_clsCfgFile.WriteFile("QE", "1Jie", frmPriceDef.txt1J.Text);
-                m_clsCfgFile.WriteFile("QE", "2Jie", frmPriceDef.txt2J.Text);
                 if (frmPriceDef.txtTon1.Text.Trim().Length != 0 && frmPriceDef.txtTon2.Text.Trim().Length != 0)
                 {
                     // The second-tier limit must not be larger than the third-tier limit.
@@ -122,6 +119,9 @@ namespace Bus.Meter
                         return false;
                     }
                 }
+                //将设置的阶门限保存在配置文件中
+                m_clsCfgFile.WriteFile("QE", "1Jie", frmPriceDef.txt1J.Text);
+                m_clsCfgFile.WriteFile("QE", "2Jie", frmPriceDef.txt2J.Text);
                 return true;
             }
             catch
@@ -185,7 +185,8 @@ namespace Bus.Meter
 
             // The first account kind of this model, taken in ID order, supplies the system
             // password and code. Once one exists they are locked so that every kind shares them.
-            // With none yet, a default password is offered in clear text and can be edited.
+            // With none yet, a default password and code are offered in clear text and can be
+            // edited.
             using (DbDataReader Reader = m_clsDbOperate.GetRecord(
                     "AccountKind",
                     "*",
@@ -206,6 +207,7 @@ namespace Bus.Meter
                     frmAccountDef.txtSysPsw.Text = "87654321";
                     frmAccountDef.txtSysPsw.PasswordChar = '\0';
                     frmAccountDef.txtSysPsw.Enabled = true;
+                    frmAccountDef.txtSysCode.Text = "7781";
                 }
             }
             // Defaults are filled in only for an ID that is not stored yet. The block is locked
@@ -214,7 +216,6 @@ namespace Bus.Meter
             {
                 frmAccountDef.cboBlock.Enabled = true;
                 frmAccountDef.txtLimitAmount.Text = "9999";
-                frmAccountDef.txtSysCode.Text = "7781";
                 frmAccountDef.txtName.Text = frmAccountDef.cboMeterKind.Text.Trim();
             }
             else
@@ -242,9 +243,9 @@ namespace Bus.Meter
             frmAccountDef.lblMaxAmountUnits.Visible = false;
             frmAccountDef.txtMaxAmount.Visible = false;
 
-            // This runs after the reader block, so the system code ends up editable even when an
-            // existing kind locked it above.
-            frmAccountDef.txtSysCode.Enabled = true;
+            // The system code stays locked with the password while a kind of this model shares
+            // them.
+            frmAccountDef.txtSysCode.Enabled = frmAccountDef.txtSysPsw.Enabled;
             //无路号
             frmAccountDef.cboMeterNum.Visible = false;
             frmAccountDef.lblMeterNum.Visible = false;
@@ -470,20 +471,20 @@ namespace Bus.Meter
             }
 
             string strTemp;
-            // The tier is picked by how far the money would reach at the first-tier price, and the
-            // share bought in each tier is then priced at that tier's rate. Example with
-            // thresholds 180 and 240 tons, 170 tons bought before, 100 paid, P1 = 2 and P2 = 3:
-            // 170 + 50 = 220 is past 180 but within 240, so 10 tons go at P1 (20) and (100 - 20) /
-            // 3 = 26.67 gives 26 whole tons at P2 (78). The total is 36 tons, 98 is spent and 2 is
-            // left over.
+            // The tier is picked by how far the money reaches at each tier's own price, and the
+            // share bought in each tier is priced at that tier's rate. Example with thresholds 180
+            // and 240 tons, 170 tons bought before, 100 paid, P1 = 2 and P2 = 3: 170 + 50 = 220 is
+            // past 180, and 100 does not pay the 20 + 180 that tiers 1 and 2 cost up to 240, so 10
+            // tons go at P1 (20) and (100 - 20) / 3 = 26.67 gives 26 whole tons at P2 (78). The
+            // total is 36 tons, 98 is spent and 2 is left over.
             if (douPrev + douMoney / (douP1) <= dou1JieT)
             {
-                // The result is rounded to two decimals and then the int cast truncates it, so
-                // only whole tons are sold. Example: 100 / 3 = 33.333 becomes "33.33" and then 33.
-                strTemp = (douMoney * 100d / (douP1 * 100)).ToString("F2");
+                // The int cast truncates the result, so only whole tons are sold. Example: 100 / 3
+                // = 33.333 becomes 33.
+                strTemp = (douMoney * 100d / (douP1 * 100)).ToString();
                 douYongshui1 = (int)double.Parse(strTemp);
             }
-            else if (douPrev + douMoney * 100 / (douP1 * 100) <= dou2JieT)
+            else if (douMoney <= Math.Max(dou1JieT - douPrev, 0) * douP1 + (dou2JieT - Math.Max(douPrev, dou1JieT)) * douP2)
             {
                 // The earlier volume already fills tier one, so all of the money buys second-tier
                 // water.

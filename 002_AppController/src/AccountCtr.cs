@@ -197,8 +197,8 @@ namespace App.Controller
                 double currMoney;
 
                 // The month window runs from the first of this month to the first of next month,
-                // for example 2024-05-01 00:00:00 to 2024-06-01 00:00:00. Both ends are inclusive
-                // because the query uses >= and <=.
+                // for example 2024-05-01 00:00:00 up to but not including 2024-06-01 00:00:00,
+                // because the query uses >= and <.
                 strBeginDate=System.DateTime.Now.ToString("yyyy-MM").Trim()+"-01 00:00:00";
                 strEndDate=System.DateTime.Now.AddMonths(1).ToString("yyyy-MM").Trim()+"-01 00:00:00";                    
                 accKindId = AccountKindEntityCtr.NameToId(m_frmSellDef.cboAccountKind.Text.Trim());
@@ -211,7 +211,7 @@ namespace App.Controller
                     new string[]{"Detail","Account","Price","DetailKind"},
                     new string[]{"sum(D_ChargeMoney) As TotalChargeMoney"},
                     new string[]{"D_KindId","D_AccountId","AC_PriceId","AC_UserId","P_AccKindId","D_HappenDate","D_HappenDate","D_KindId"},
-                    new string[]{"=","=","=","=","=",">=","<=","in"},
+                    new string[]{"=","=","=","=","=",">=","<","in"},
                     new string[]{"DK_Id","AC_Id","P_Id",m_frmSellDef.txtUserId.Text.Trim(),accKindId.ToString(),
                         m_clsDbOperate.ToDbDateTime(strBeginDate),m_clsDbOperate.ToDbDateTime(strEndDate),"(13,14,23)"},
                     new string[]{"and","and","and","and","and","and","and",""},

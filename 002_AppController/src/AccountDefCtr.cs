@@ -177,8 +177,8 @@ namespace App.Controller
 		}
 
 		/// <summary>
-		/// Amounts take digits and one separator; a key the meter refuses for that box (one
-		/// decimal too many) is dropped.
+		/// Amounts take digits and one separator, entered as the decimal one; a key the meter
+		/// refuses for that box (one decimal too many) is dropped.
 		/// </summary>
 		private void txtAmount_KeyPress(object sender, KeyPressEventArgs e)
 		{
@@ -186,6 +186,10 @@ namespace App.Controller
 			if (e.KeyChar == '\b')
 			{
 				return;
+			}
+			if (e.KeyChar == '.' || e.KeyChar == ',')
+			{
+				e.KeyChar = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
 			}
 			if ((!char.IsDigit(e.KeyChar) && e.KeyChar != '.' && e.KeyChar != ',')
 				|| (!char.IsDigit(e.KeyChar) && txtBox.Text.IndexOfAny(new char[] { '.', ',' }) >= 0)

@@ -132,8 +132,8 @@ namespace App.Controller
                 string strStartDate, strEndDate;
                 // The window runs from the first day of the current month at 00:00:00 to the first
                 // day of the next month at 00:00:00. AddMonths moves the year forward in December.
-                // The upper bound uses <=, so a row stamped exactly at midnight on the next
-                // month's first day is also counted.
+                // The upper bound uses <, so a row stamped exactly at midnight on the next
+                // month's first day counts toward that month only.
                 strStartDate = string.Format("{0}-{1}", 
                     DateTime.Now.ToString("yyyy-MM").Trim(), "01 00:00:00");
                 strEndDate = string.Format("{0}-{1}", 
@@ -153,7 +153,7 @@ namespace App.Controller
                     new string[]{"D_KindId","D_AccountId","AC_PriceId",
                                     "AC_UserId","P_AccKindId","D_HappenDate",
                                     "D_HappenDate","D_KindId"},
-                    new string[]{"=","=","=","=","=",">=","<=","in"},
+                    new string[]{"=","=","=","=","=",">=","<","in"},
                     new string[]{"DK_Id","AC_Id","P_Id",
                                     m_frmSellDef.txtUserId.Text.Trim(),iAccountKindId.ToString(),
                                     m_clsDbOperate.ToDbDateTime(strStartDate),

@@ -223,8 +223,8 @@ namespace App.Controller
 		}
 
 		/// <summary>
-		/// Numbers take digits and one separator; a key the meter refuses for that box (one
-		/// decimal too many) is dropped.
+		/// Numbers take digits and one separator, entered as the decimal one; a key the meter
+		/// refuses for that box (one decimal too many) is dropped.
 		/// </summary>
 		private void txtNumber_KeyPress(object sender, KeyPressEventArgs e)
 		{
@@ -232,6 +232,10 @@ namespace App.Controller
 			if (e.KeyChar == '\b')
 			{
 				return;
+			}
+			if (e.KeyChar == '.' || e.KeyChar == ',')
+			{
+				e.KeyChar = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
 			}
 			if ((!char.IsDigit(e.KeyChar) && e.KeyChar != '.' && e.KeyChar != ',')
 				|| (!char.IsDigit(e.KeyChar) && txtBox.Text.IndexOfAny(new char[] { '.', ',' }) >= 0)

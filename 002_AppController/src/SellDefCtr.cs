@@ -1083,9 +1083,9 @@ namespace App.Controller
             }
         }
         /// <summary>
-        /// This is for decimal fields. It allows digits, backspace and one separator, either "." or
-        /// ",", never both. A separator cannot be the first character. Rejected keys are turned
-        /// into '\0', which the TextBox ignores.
+        /// This is for decimal fields. It allows digits, backspace and one separator, "." or ",",
+        /// entered as the culture's decimal separator. A separator cannot be the first character.
+        /// Rejected keys are turned into '\0', which the TextBox ignores.
         /// </summary>
         protected virtual void txtText_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
@@ -1097,6 +1097,11 @@ namespace App.Controller
                 else
                 {
                     e.KeyChar = (char)((int)'\0');
+                }
+                // Either separator is entered as the decimal separator the amounts are parsed with.
+                if ((e.KeyChar == '.') || (e.KeyChar == ','))
+                {
+                    e.KeyChar = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
                 }
 
                 // Backspace is returned early so the separator checks below never block deleting.

@@ -59,7 +59,6 @@ namespace App.Controller
             m_frmDatabaseSet.Load += new EventHandler(m_frmDatabaseSet_Load);
             m_frmDatabaseSet.btnBrowse.Click += new EventHandler(btnBrowse_Click);
             m_frmDatabaseSet.chkIsServer.CheckedChanged += new EventHandler(chkIsServer_CheckedChanged);
-            m_frmDatabaseSet.FormClosed += new FormClosedEventHandler(m_frmDatabaseSet_FormClosed);
         }
 
         /// <summary>
@@ -205,17 +204,6 @@ namespace App.Controller
         {
             m_Result = DialogResult.Cancel;
             m_frmDatabaseSet.Close();
-        }
-
-        /// <summary>
-        /// The background image loaded on Load is released when the form closes.
-        /// </summary>
-        private void m_frmDatabaseSet_FormClosed(object sender, FormClosedEventArgs e)
-        {
-            if (m_frmDatabaseSet.BackgroundImage != null)
-            {
-                m_frmDatabaseSet.BackgroundImage.Dispose();
-            }
         }
 
         /// <summary>

@@ -74,7 +74,6 @@ namespace App.Controller
 			m_frmDeviceMgt.rdoT5557.CheckedChanged      += new EventHandler(this.Radio_CheckedChanged);
 			m_frmDeviceMgt.rdoIC_Decard.CheckedChanged  += new EventHandler(this.Radio_CheckedChanged);
 			m_frmDeviceMgt.rdoIC_Minghua.CheckedChanged += new EventHandler(this.Radio_CheckedChanged);
-			m_frmDeviceMgt.FormClosed  += new FormClosedEventHandler(this.m_frmDeviceMgt_FormClosed);
 
 		}
 
@@ -241,17 +240,6 @@ namespace App.Controller
 			if(! CheckText()) return;
 
 			m_frmDeviceMgt.Close();
-		}
-
-		/// <summary>
-		/// 窗体关闭时释放背景图片
-		/// </summary>
-		private void m_frmDeviceMgt_FormClosed(object sender, FormClosedEventArgs e)
-		{
-			if (m_frmDeviceMgt.BackgroundImage != null)
-			{
-				m_frmDeviceMgt.BackgroundImage.Dispose();
-			}
 		}
 
 		/// <summary>

@@ -76,7 +76,6 @@ namespace App.Controller
 			m_frmUserDef.txtPaperwork.KeyPress+=new KeyPressEventHandler(this.txtTextOk_KeyPress);
 			m_frmUserDef.txtRemark.KeyPress+=new KeyPressEventHandler(this.txtTextOk_KeyPress);
 			m_frmUserDef.txtStatus.KeyPress+=new KeyPressEventHandler(this.txtTextOk_KeyPress);
-			m_frmUserDef.FormClosed += new FormClosedEventHandler(this.m_frmUserDef_FormClosed);
 		}
 		#endregion
 		#region 保护方法
@@ -145,14 +144,6 @@ namespace App.Controller
 		protected void btnCancel_Click(object sender, System.EventArgs e)
 		{
 			this.m_frmUserDef.Close();
-		}
-		private void m_frmUserDef_FormClosed(object sender, FormClosedEventArgs e)
-		{
-			//释放背景图片
-			if (m_frmUserDef.BackgroundImage != null)
-			{
-				m_frmUserDef.BackgroundImage.Dispose();
-			}
 		}
 		protected void txtSquare_TextChanged(object sender, System.EventArgs e)
 		{

@@ -155,9 +155,9 @@ namespace CommonCard.Tests
 				}
 				else
 				{
-					Server_Base clsCopy = ServerFactory.CreateA(DbServerType.Access);
+					Server_Base clsCopy = ServerFactory.CreateServer(DbServerType.Access);
 					clsCopy.ConnectDataBase("", sFile, "", "", true);
-					Assert.Equal("Backed up", ServerFactory.CreateB(clsCopy).QueryValue("select U_Name from UserInfo where U_Id = 9", ""));
+					Assert.Equal("Backed up", ServerFactory.CreateDbOperate(clsCopy).QueryValue("select U_Name from UserInfo where U_Id = 9", ""));
 					clsCopy.DisconnectDataBase();
 				}
 			}

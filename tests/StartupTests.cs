@@ -45,11 +45,11 @@ namespace CommonCard.Tests
 					Assert.Equal(DialogResult.OK, ctr.Result);
 				}
 				Assert.Equal(sName, new IniFile(FileOperate.GetApplicationDir() + FileOper.SysFileName).ReadFile("DatabaseInfo", "Database"));
-				Assert.Equal("admin", ServerFactory.CreateB(DBOper.Server).QueryValue("select O_Name from Operator", ""));
+				Assert.Equal("admin", ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select O_Name from Operator", ""));
 			}
 			finally
 			{
-				ServerFactory.CreateB(DBOper.Server).Execute("drop database if exists " + sName);
+				ServerFactory.CreateDbOperate(DBOper.Server).Execute("drop database if exists " + sName);
 				DBOper.Server.DisconnectDataBase();
 				File.Delete(FileOperate.GetApplicationDir() + FileOper.SysFileName);
 			}
@@ -166,7 +166,7 @@ namespace CommonCard.Tests
 			StartUnregistered(ui => ui.On<App.View.frmRegister>(f => f.btnExit.PerformClick()), saMessages =>
 			{
 				Assert.Equal(new[] { Res.ReadFile("frmRegister", "Message5") }, saMessages);
-				Assert.Equal("7", ServerFactory.CreateB(DBOper.Server).QueryValue("select count(*) from MeterKind", ""));
+				Assert.Equal("7", ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select count(*) from MeterKind", ""));
 				Assert.Equal("V1.4", new IniFile(FileOperate.GetApplicationDir() + FileOper.SysFileName).ReadFile("SystemInfo", "VerInfo"));
 			});
 		}

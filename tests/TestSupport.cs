@@ -150,7 +150,7 @@ namespace CommonCard.Tests
 			}
 			else
 			{
-				DBOper.Server = ServerFactory.CreateA(DbServerType.Access);
+				DBOper.Server = ServerFactory.CreateServer(DbServerType.Access);
 				DBOper.DatabaseName = Path.Combine(Dir, "TMWE_DB.mdb");
 				DBOper.FullBackupName = Path.Combine(Dir, "TMWE_DB_Full.mdb");
 				DBOper.DiffBackupName = Path.Combine(Dir, "TMWE_DB_Diff.mdb");
@@ -164,7 +164,7 @@ namespace CommonCard.Tests
 
 		public DbOperate Db
 		{
-			get { return ServerFactory.CreateB(DBOper.Server); }
+			get { return ServerFactory.CreateDbOperate(DBOper.Server); }
 		}
 
 		/// <summary>The first column of the first row, or null.</summary>

@@ -42,7 +42,7 @@ namespace App.CommonCard
         // connection settings are never read.
         if (Fra.Files.FileOperate.FileExists(Fra.Files.FileOperate.GetApplicationDir() + "TMWE_DB.mdb"))
         {
-          Bus.Public.DBOper.Server = Fra.DBServer.ServerFactory.CreateA(Fra.DBServer.DbServerType.Access);
+          Bus.Public.DBOper.Server = Fra.DBServer.ServerFactory.CreateServer(Fra.DBServer.DbServerType.Access);
           Bus.Public.DBOper.DatabaseName = Fra.Files.FileOperate.GetApplicationDir() + "TMWE_DB.mdb";
           Bus.Public.DBOper.UserPsw = "<DB_PASSWORD>";
           Bus.Public.DBOper.FullBackupName = Fra.Files.FileOperate.GetApplicationDir() + "TMWE_DB_Full.mdb";
@@ -60,7 +60,7 @@ namespace App.CommonCard
         }
         else
         {
-          Bus.Public.DBOper.Server = Fra.DBServer.ServerFactory.CreateA(Fra.DBServer.DbServerType.Sql);
+          Bus.Public.DBOper.Server = Fra.DBServer.ServerFactory.CreateServer(Fra.DBServer.DbServerType.Sql);
           Bus.Public.DBOper.ServerName = iniFile.ReadFile("DatabaseInfo", "Server").Trim();
           Bus.Public.DBOper.ServerPort = iniFile.ReadFile("DatabaseInfo", "Port", "1433").Trim();
           Bus.Public.DBOper.DatabaseName = iniFile.ReadFile("DatabaseInfo", "Database").Trim();
@@ -179,7 +179,7 @@ namespace App.CommonCard
 
         // Needs the connection opened above; account kinds can be read only after login because
         // the rank check below uses the logged-in operator.
-        Fra.DBServer.DbOperate dbOper = Fra.DBServer.ServerFactory.CreateB(Bus.Public.DBOper.Server);
+        Fra.DBServer.DbOperate dbOper = Fra.DBServer.ServerFactory.CreateDbOperate(Bus.Public.DBOper.Server);
 
         bool hasAccountKind;
         // The reader is disposed before any dialog opens so no open reader is held on the

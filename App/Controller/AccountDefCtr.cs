@@ -29,7 +29,7 @@ namespace App.Controller
 			m_frmAccountDef = new frmAccountDef();
 			FormCtr.LoadSpecialEfficacy(m_frmAccountDef);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmAccountDef.Load += new EventHandler(m_frmAccountDef_Load);
 			m_frmAccountDef.btnOk.Click += new EventHandler(btnOk_Click);

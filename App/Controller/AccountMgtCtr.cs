@@ -25,7 +25,7 @@ namespace App.Controller
 			m_frmAccountMgt = new frmAccountMgt();
 			FormCtr.LoadSpecialEfficacy(m_frmAccountMgt);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmAccountMgt.Load += new EventHandler(m_frmAccountMgt_Load);
 			m_frmAccountMgt.btnCreate.Click += new EventHandler(btnCreate_Click);

@@ -28,7 +28,7 @@ namespace App.Controller
 			m_frmCardDef = new frmCardDef();
 			FormCtr.LoadSpecialEfficacy(m_frmCardDef);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmCardDef.Load += new EventHandler(m_frmCardDef_Load);
 			m_frmCardDef.cboAccountKind.SelectedIndexChanged += new EventHandler(cboAccountKind_SelectedIndexChanged);

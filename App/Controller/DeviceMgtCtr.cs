@@ -64,7 +64,7 @@ namespace App.Controller
 			FormCtr.LoadSpecialEfficacy(m_frmDeviceMgt);
 			
 			m_clsIniFile   = new IniFile(FileOperate.GetApplicationDir() +FileOper.ResFileName);
-            m_clsDbOperate = ServerFactory.CreateB(Bus.Public.DBOper.Server);
+            m_clsDbOperate = ServerFactory.CreateDbOperate(Bus.Public.DBOper.Server);
 
 			m_frmDeviceMgt.btnOk.Click     += new EventHandler(this.btnOk_Click);
 			m_frmDeviceMgt.btnExit.Click   += new EventHandler(this.btnCancel_Click);

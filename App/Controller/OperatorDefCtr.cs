@@ -33,7 +33,7 @@ namespace App.Controller
 			m_frmOperDef = new frmOperDef();
 			FormCtr.LoadSpecialEfficacy(m_frmOperDef);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmOperDef.Load += new EventHandler(m_frmOperDef_Load);
 			m_frmOperDef.btnOk.Click += new EventHandler(btnOk_Click);

@@ -37,7 +37,7 @@ namespace App.Controller
 			//构造Ini操作类
 			this.m_clsIniFile = new IniFile(FileOperate.GetApplicationDir()+FileOper.ResFileName);
 			//获取数据库操作类
-			this.m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			this.m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			//负责管理事件
 			this.m_frmOperLog.Load += new EventHandler(m_frmOperLogt_Load);

@@ -24,7 +24,7 @@ namespace App.Controller
 			m_frmOperMgt = new frmOperMgt();
 			FormCtr.LoadSpecialEfficacy(m_frmOperMgt);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmOperMgt.Load += new EventHandler(m_frmOperMgt_Load);
 			m_frmOperMgt.btnModify.Click += new EventHandler(btnModify_Click);

@@ -29,7 +29,7 @@ namespace App.Controller
 			m_frmPasswordMgt = new frmPasswordMgt();
 			FormCtr.LoadSpecialEfficacy(m_frmPasswordMgt);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmPasswordMgt.Load += new EventHandler(m_frmPasswordMgt_Load);
 			m_frmPasswordMgt.btnOk.Click += new EventHandler(btnOk_Click);

@@ -31,7 +31,7 @@ namespace App.Controller
 			m_frmPriceDef = new frmPriceDef();
 			FormCtr.LoadSpecialEfficacy(m_frmPriceDef);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmPriceDef.Load += new EventHandler(m_frmPriceDef_Load);
 			m_frmPriceDef.btnOk.Click += new EventHandler(btnOk_Click);

@@ -50,7 +50,7 @@ namespace App.Controller
 
             m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
             m_clsCfgFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.SysFileName);
-            m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+            m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
             m_frmSellDef.btnReturn.Click += new System.EventHandler(this.btnReturn_Click);
             m_frmSellDef.Load += new System.EventHandler(this.m_frmSellDef_Load);

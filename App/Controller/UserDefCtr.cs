@@ -62,7 +62,7 @@ namespace App.Controller
 			//从配置文件取得状态信息
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
 			//取得数据库设备和操作
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 			//注册事件
 			m_frmUserDef.btnOk.Click += new System.EventHandler(this.btnOk_Click);
 			m_frmUserDef.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);

@@ -25,7 +25,7 @@ namespace App.Controller
 			m_frmUserMgt = new frmUserMgt();
 			FormCtr.LoadSpecialEfficacy(m_frmUserMgt);
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 
 			m_frmUserMgt.Load += new EventHandler(m_frmUserMgt_Load);
 			m_frmUserMgt.cboArea.SelectedIndexChanged += new EventHandler(cboArea_SelectedIndexChanged);

@@ -24,7 +24,7 @@ namespace Bus.Customer
 		public Customer_Base()
 		{
 			m_clsIniFile = new IniFile(FileOperate.GetApplicationDir() + FileOper.ResFileName);
-			m_clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			m_clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 		}
 
 		/// <summary>

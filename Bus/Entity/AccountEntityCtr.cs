@@ -15,7 +15,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Insert(AccountEntity a)
 		{
-			ServerFactory.CreateB(DBOper.Server).InsertRecord("Account",
+			ServerFactory.CreateDbOperate(DBOper.Server).InsertRecord("Account",
 				new string[] { "AC_Id", "AC_UserId", "AC_PriceId", "AC_MeterNo", "AC_MeterSn", "AC_StartCode", "AC_Enabled", "AC_MotStatus",
 					"AC_OverFlat", "AC_Electric", "AC_UserFlag", "AC_ChargeAmount", "AC_TotalAmount", "AC_LeaveAmount", "AC_CardLeave",
 					"AC_StallStatus", "AC_MagneticStatus", "AC_MagneticCount", "AC_LowTensionCount", "AC_DecimalBit", "AC_BrushFlag",
@@ -40,7 +40,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Update(AccountEntity a)
 		{
-			ServerFactory.CreateB(DBOper.Server).UpdateRecord("Account",
+			ServerFactory.CreateDbOperate(DBOper.Server).UpdateRecord("Account",
 				new string[] { "AC_BrushFlag", "AC_CardLeave", "AC_LeaveAmount", "AC_MotStatus", "AC_OverFlat", "AC_Electric", "AC_OtherFlag" },
 				new object[] { a.BrushFlag, a.CardLeave, a.LeaveAmount, a.MotStatus, a.OverFlat, a.Electric, a.OtherFlag },
 				"AC_Id", a.Id);

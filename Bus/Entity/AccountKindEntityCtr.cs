@@ -13,7 +13,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static int NameToId(string sName)
 		{
-			return int.Parse(ServerFactory.CreateB(DBOper.Server).QueryValue("select AK_Id from AccountKind where AK_Name = @p0", "-1", sName));
+			return int.Parse(ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select AK_Id from AccountKind where AK_Name = @p0", "-1", sName));
 		}
 
 		/// <summary>
@@ -21,7 +21,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Insert(AccountKindEntity clsAccountKind)
 		{
-			ServerFactory.CreateB(DBOper.Server).InsertRecord("AccountKind",
+			ServerFactory.CreateDbOperate(DBOper.Server).InsertRecord("AccountKind",
 				new string[] { "AK_Id", "AK_Name", "AK_MeterId", "AK_Block", "AK_SysCode", "AK_SysPsw", "AK_LimitAmount", "AK_StoredAmount",
 					"AK_WeakPrompt", "AK_StrongPrompt", "AK_OverFlat", "AK_MaxAmount", "AK_EleLevel" },
 				new object[] { clsAccountKind.Id, clsAccountKind.Name, clsAccountKind.MeterId, clsAccountKind.Block, clsAccountKind.SysCode,

@@ -13,7 +13,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static string IdToName(int iAreaId)
 		{
-			return ServerFactory.CreateB(DBOper.Server).QueryValue("select A_Name from Area where A_Id = @p0", "", iAreaId);
+			return ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select A_Name from Area where A_Id = @p0", "", iAreaId);
 		}
 
 		/// <summary>
@@ -21,7 +21,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static int NameToId(string sName)
 		{
-			return int.Parse(ServerFactory.CreateB(DBOper.Server).QueryValue("select A_Id from Area where A_Name = @p0", "-1", sName));
+			return int.Parse(ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select A_Id from Area where A_Name = @p0", "-1", sName));
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Insert(DetailEntity d)
 		{
-			ServerFactory.CreateB(DBOper.Server).InsertRecord("Detail",
+			ServerFactory.CreateDbOperate(DBOper.Server).InsertRecord("Detail",
 				new string[] { "D_Id", "D_AccountId", "D_KindId", "D_OperatorId", "D_HappenDate", "D_SavingNo", "D_TotalSavingNo",
 					"D_ChargeAmount", "D_ChargeMoney", "D_BaseMoney", "D_OtherMoney1", "D_OtherMoney2", "D_PriceRateMoney",
 					"D_LastBalance", "D_Balance", "D_CardUpdateNo", "D_PriceUpdateNo", "D_BrushFlag", "D_BeginDate", "D_EndDate",

@@ -13,7 +13,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static int NameToId(string sName)
 		{
-			return int.Parse(ServerFactory.CreateB(DBOper.Server).QueryValue("select M_Id from Machine where M_Name = @p0", "0", sName));
+			return int.Parse(ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select M_Id from Machine where M_Name = @p0", "0", sName));
 		}
 	}
 }

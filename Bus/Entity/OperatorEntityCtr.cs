@@ -24,7 +24,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Insert(int iOperatorId, int iKindId)
 		{
-			DbOperate clsDbOperate = ServerFactory.CreateB(DBOper.Server);
+			DbOperate clsDbOperate = ServerFactory.CreateDbOperate(DBOper.Server);
 			clsDbOperate.InsertRecord("OperatorLog", new string[] { "OL_Id", "OL_Operator", "OL_DetailKind", "OL_HappenDate" },
 				new object[] { clsDbOperate.GetMaxValue("OperatorLog", "OL_Id", 0) + 1, iOperatorId, iKindId, DateTime.Now });
 		}
@@ -34,7 +34,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Update(OperatorEntity clsOperator)
 		{
-			ServerFactory.CreateB(DBOper.Server).UpdateRecord("Operator",
+			ServerFactory.CreateDbOperate(DBOper.Server).UpdateRecord("Operator",
 				m_saFields,
 				new object[] { clsOperator.Name, clsOperator.Password, clsOperator.LoginKind, clsOperator.MeterRank, clsOperator.AccountRank,
 					clsOperator.SetCard, clsOperator.ClearCard, clsOperator.PriceRank, clsOperator.AreaRank, clsOperator.UserRank,
@@ -48,7 +48,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static OperatorEntity NameToEntity(string sName)
 		{
-			using (DbDataReader dr = ServerFactory.CreateB(DBOper.Server).Query("select * from Operator where O_Name = @p0 order by O_Id", sName))
+			using (DbDataReader dr = ServerFactory.CreateDbOperate(DBOper.Server).Query("select * from Operator where O_Name = @p0 order by O_Id", sName))
 			{
 				if (!dr.Read())
 				{

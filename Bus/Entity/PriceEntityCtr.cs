@@ -16,7 +16,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static int NameToId(string sName)
 		{
-			return int.Parse(ServerFactory.CreateB(DBOper.Server).QueryValue("select P_Id from Price where P_Name = @p0", "-1", sName));
+			return int.Parse(ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select P_Id from Price where P_Name = @p0", "-1", sName));
 		}
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace Bus.Entity
 			object[] objValues = new object[saFields.Length];
 			objValues[0] = p.Id;
 			Values(p).CopyTo(objValues, 1);
-			ServerFactory.CreateB(DBOper.Server).InsertRecord("Price", saFields, objValues);
+			ServerFactory.CreateDbOperate(DBOper.Server).InsertRecord("Price", saFields, objValues);
 		}
 
 		/// <summary>
@@ -38,7 +38,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Update(PriceEntity p)
 		{
-			ServerFactory.CreateB(DBOper.Server).UpdateRecord("Price", m_saFields, Values(p), "P_Id", p.Id);
+			ServerFactory.CreateDbOperate(DBOper.Server).UpdateRecord("Price", m_saFields, Values(p), "P_Id", p.Id);
 		}
 
 		private static object[] Values(PriceEntity p)

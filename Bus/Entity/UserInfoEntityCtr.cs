@@ -17,7 +17,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Insert(UserInfoEntity u)
 		{
-			ServerFactory.CreateB(DBOper.Server).InsertRecord("UserInfo",
+			ServerFactory.CreateDbOperate(DBOper.Server).InsertRecord("UserInfo",
 				new string[] { "U_Id", "U_Name", "U_Address", "U_AreaId", "U_Phone", "U_Paperwork", "U_Square", "U_Remark", "U_Status" },
 				new object[] { u.Id, u.Name, u.Address, u.AreaId, u.Phone, u.Paperwork, u.Square, u.Remark, u.Status });
 		}
@@ -27,7 +27,7 @@ namespace Bus.Entity
 		/// </summary>
 		public static void Update(UserInfoEntity u)
 		{
-			ServerFactory.CreateB(DBOper.Server).UpdateRecord("UserInfo", m_saFields,
+			ServerFactory.CreateDbOperate(DBOper.Server).UpdateRecord("UserInfo", m_saFields,
 				new object[] { u.Name, u.Address, u.AreaId, u.Phone, u.Paperwork, u.Square, u.Remark, u.Status }, "U_Id", u.Id);
 		}
 

@@ -21,7 +21,7 @@ namespace Bus.Meter
             // wherever the program is started from.
             m_clsIniFile = new Fra.Files.IniFile(Fra.Files.FileOperate.GetApplicationDir() + Bus.Public.FileOper.ResFileName);
             m_clsCfgFile = new Fra.Files.IniFile(Fra.Files.FileOperate.GetApplicationDir() + Bus.Public.FileOper.SysFileName);
-            m_clsDbOperate = ServerFactory.CreateB(Bus.Public.DBOper.Server);
+            m_clsDbOperate = ServerFactory.CreateDbOperate(Bus.Public.DBOper.Server);
         }
 
         protected bool CheckBit(System.Windows.Forms.TextBox txtTextBox,int iLength)

@@ -106,9 +106,9 @@ namespace Bus.Public
 		{
 			try
 			{
-				Server_Base clsServer = ServerFactory.CreateA(DbServerType.Sql);
+				Server_Base clsServer = ServerFactory.CreateServer(DbServerType.Sql);
 				clsServer.ConnectDataBase(sServer, sPort, "", sUser, sPassword, bIntegrated, bIsServer);
-				ServerFactory.CreateB(clsServer).Execute("create database if not exists `" + sDatabase.Replace("`", "") + "` character set utf8mb4");
+				ServerFactory.CreateDbOperate(clsServer).Execute("create database if not exists `" + sDatabase.Replace("`", "") + "` character set utf8mb4");
 				clsServer.ConnectDataBase(sServer, sPort, sDatabase, sUser, sPassword, bIntegrated, bIsServer);
 
 				Server = clsServer;
@@ -137,7 +137,7 @@ namespace Bus.Public
 		{
 			try
 			{
-				DbOperate clsDbOperate = ServerFactory.CreateB(Server);
+				DbOperate clsDbOperate = ServerFactory.CreateDbOperate(Server);
 				foreach (string[] saTable in m_saTables)
 				{
 					UpgradeTable(clsDbOperate, saTable, eType);
@@ -174,7 +174,7 @@ namespace Bus.Public
 		{
 			try
 			{
-				DbOperate clsDbOperate = ServerFactory.CreateB(Server);
+				DbOperate clsDbOperate = ServerFactory.CreateDbOperate(Server);
 				foreach (object[] objRow in m_objDetailKinds)
 				{
 					if (clsDbOperate.Execute("update DetailKind set DK_Name = @p1 where DK_Id = @p0", objRow) == 0)

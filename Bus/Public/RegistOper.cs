@@ -18,7 +18,7 @@ namespace Bus.Public
 		/// </summary>
 		public static bool CheckDateTime()
 		{
-			string sLastUse = ServerFactory.CreateB(DBOper.Server).QueryValue("select max(OL_HappenDate) from OperatorLog", "");
+			string sLastUse = ServerFactory.CreateDbOperate(DBOper.Server).QueryValue("select max(OL_HappenDate) from OperatorLog", "");
 			return sLastUse.Length == 0 || DateTime.Now >= DateTime.Parse(sLastUse);
 		}
 

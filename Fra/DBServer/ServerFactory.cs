@@ -8,7 +8,7 @@ namespace Fra.DBServer
 		/// <summary>
 		/// A new, unconnected server object of the given engine.
 		/// </summary>
-		public static Server_Base CreateA(DbServerType eType)
+		public static Server_Base CreateServer(DbServerType eType)
 		{
 			if (eType == DbServerType.Access)
 			{
@@ -20,7 +20,7 @@ namespace Fra.DBServer
 		/// <summary>
 		/// The database operations on the server's connection.
 		/// </summary>
-		public static DbOperate CreateB(Server_Base clsServer)
+		public static DbOperate CreateDbOperate(Server_Base clsServer)
 		{
 			return new DbOperate(clsServer);
 		}

@@ -29,25 +29,25 @@ namespace Bus.Meter
             // Returns true when the decimal part, counted with its separator, is longer than
             // iLength. For "12.345" and iLength 3, the substring ".345" has length 4, so the
             // result is true.
-            int index1 = txtTextBox.Text.IndexOf('.');
-            int index2 = txtTextBox.Text.IndexOf(',');
-            string str = "";
+            int iDotIndex = txtTextBox.Text.IndexOf('.');
+            int iCommaIndex = txtTextBox.Text.IndexOf(',');
+            string strDecimals = "";
             // With no separator there are no decimals to count and the check returns false.
-            if (index1 < 0 && index2 < 0)
+            if (iDotIndex < 0 && iCommaIndex < 0)
                 return false;
 
-            if (index1 >= 0 && index2 < 0)
+            if (iDotIndex >= 0 && iCommaIndex < 0)
             {
-                str = txtTextBox.Text.Substring(index1);
-                if (str.Length > iLength)
+                strDecimals = txtTextBox.Text.Substring(iDotIndex);
+                if (strDecimals.Length > iLength)
                 {
                     return true;
                 }
                 return false;
             }
             // When a ',' is present it is always measured from, even if a '.' is also present.
-            str = txtTextBox.Text.Substring(index2);
-            if(str.Length>iLength)
+            strDecimals = txtTextBox.Text.Substring(iCommaIndex);
+            if(strDecimals.Length>iLength)
             {
                 return true;
             }
@@ -166,7 +166,7 @@ namespace Bus.Meter
             frmSellDef.cboMachineName.SelectedIndex = -1;
         }
 
-        public abstract void FormatEntity(ref PriceEntity clsAccountKind);
+        public abstract void FormatEntity(ref PriceEntity clsPrice);
 
         public abstract void FormatEntity(ref AccountKindEntity clsAccountKind);
 
@@ -252,8 +252,7 @@ namespace Bus.Meter
         /// </summary>
         public virtual CardEntity GetCardEntity(frmCardDef frmCardDef) 
         {
-            CardEntity clsCardEntity = new CardEntity();
-            return clsCardEntity;
+            return new CardEntity();
         }
 
         public virtual void FillView(frmCardDef frmCardDef, CardEntity clsCardEntity) { }
@@ -262,7 +261,7 @@ namespace Bus.Meter
 
         public abstract bool CheckText(frmSellDef frmSellDef);
 
-        public abstract bool CheckInputKey(frmPriceDef frmAccountDef,System.Windows.Forms.TextBox txtTextBox);
+        public abstract bool CheckInputKey(frmPriceDef frmPriceDef,System.Windows.Forms.TextBox txtTextBox);
 
         public abstract bool CheckText(frmAccountDef frmAccountDef);
 

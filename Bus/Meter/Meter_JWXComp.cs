@@ -399,23 +399,22 @@ namespace Bus.Meter
         public override double GetAmount(frmSellDef frmSellDef, double dou1JieT, double dou2JieT, double douPrev, double douMoney, double douP1, double douP2, double douP3, out double douYe)
         {
             
-            double douMoney1, douMoney2, douMoney3, douTonT1, douTonT2, douTonT3, douAmount;
+            double douMoney1, douMoney2, douMoney3, douTonT1, douTonT2, douTonT3, douCost;
             douMoney1 = 0;
             douMoney2 = 0;
             douMoney3 = 0;
             douTonT1 = 0;
             douTonT2 = 0;
             douTonT3 = 0;
-            douAmount = 0;
+            douCost = 0;
 
             // When both tier limits are zero, pricing is flat at price 1. Only whole tons are
             // sold, and the remainder is returned as douYe. For example, money 10 at price 3 gives
             // 3 tons, costing 9, with 1 left over.
             if (dou1JieT == 0 && dou2JieT == 0)
             {
-                // At this point douAmount holds money spent, not tons.
-                douAmount = (douP1 * Math.Floor(douMoney / douP1));
-                douYe = douMoney - douAmount;
+                douCost = (douP1 * Math.Floor(douMoney / douP1));
+                douYe = douMoney - douCost;
                 return Math.Floor(douMoney / douP1);
             }
 
@@ -425,8 +424,7 @@ namespace Bus.Meter
                 // The tons are the whole part of money over price. For example, with 100 tons
                 // already bought this year, money 50 and price 2, the check is 100 + 25 <= 180,
                 // and the result is 25 tons.
-                double d = double.Parse((((douMoney * 100) / (douP1 * 100))).ToString());
-                douTonT1 = (int)d;
+                douTonT1 = (int)double.Parse((((douMoney * 100) / (douP1 * 100))).ToString());
             }
             else if (douMoney <= Math.Max(dou1JieT - douPrev, 0) * douP1 + (dou2JieT - Math.Max(douPrev, dou1JieT)) * douP2)
             {
@@ -472,7 +470,7 @@ namespace Bus.Meter
             douMoney1 = douTonT1 * douP1;
             douMoney2 = douTonT2 * douP2;
             douMoney3 = douTonT3 * douP3;
-            douAmount = douMoney1 + douMoney2 + douMoney3;
+            douCost = douMoney1 + douMoney2 + douMoney3;
 
             double dTon = douTonT1 + douTonT2 + douTonT3;
 
@@ -492,7 +490,7 @@ namespace Bus.Meter
                 strTotalCc = strTotalCc + "。";
             }
             frmSellDef.lblTotalChargeCount.Text = strTotalCc;
-            douYe = douMoney - douAmount;
+            douYe = douMoney - douCost;
             return dTon;
         }
 
@@ -597,7 +595,7 @@ namespace Bus.Meter
 
             // Kind 0 is a blank card. It is accepted only when the user has no enabled type 71
             // account yet.
-            if (clsCardEntity.m_iCardKind == 0)
+            if (clsCardEntity.m_iCardKind == (int)COM_CARD.BUILDCARD)
             {
                 if (m_clsDbOperate.CheckRecord(strTable, strColumn, strCompare, strValue, strJoin))
                 {
@@ -608,7 +606,7 @@ namespace Bus.Meter
                     return true;
                 }
             }
-            else if (clsCardEntity.m_iCardKind == 1)
+            else if (clsCardEntity.m_iCardKind == (int)COM_CARD.PURSECARD)
             {
                 // Kind 1 is a user card. It is accepted only when its meter number matches the
                 // user's enabled account. With no account, the lookup yields -1, which a real card
@@ -646,10 +644,10 @@ namespace Bus.Meter
 
             // The purchase may not exceed the limit amount of the selected account kind. When the
             // kind is not found, the limit falls back to -1, so every positive amount is refused.
-            double dLL = double.Parse(m_clsDbOperate.GetFieldValue("AccountKind", "AK_LimitAmount", "AK_Name", "=", m_clsDbOperate.ToDbString(frmSellDef.cboAccountKind.Text.Trim()), "-1").Trim());
-            if (double.Parse(frmSellDef.txtAmount.Text.Trim()) > dLL)
+            double dLimitAmount = double.Parse(m_clsDbOperate.GetFieldValue("AccountKind", "AK_LimitAmount", "AK_Name", "=", m_clsDbOperate.ToDbString(frmSellDef.cboAccountKind.Text.Trim()), "-1").Trim());
+            if (double.Parse(frmSellDef.txtAmount.Text.Trim()) > dLimitAmount)
             {
-                MessageBox.Show(m_clsIniFile.ReadFile("frmSellDef", "Message19") + dLL.ToString(), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(m_clsIniFile.ReadFile("frmSellDef", "Message19") + dLimitAmount.ToString(), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return false;
             }
 
@@ -661,7 +659,7 @@ namespace Bus.Meter
         {
             CardEntity clsCardEntity = new CardEntity();
             clsCardEntity.m_iMeterNo = iMeterNo;
-            clsCardEntity.m_iCardKind = 1;
+            clsCardEntity.m_iCardKind = (int)COM_CARD.PURSECARD;
             // The block comes from the account kind, and only that block's write area gets the
             // amount and saving number. The other two blocks keep the new entity's defaults.
             clsCardEntity.m_iOperateBlock = int.Parse(m_clsDbOperate.GetFieldValue("AccountKind", "AK_Block", "AK_Name", "=", m_clsDbOperate.ToDbString(frmSellDef.cboAccountKind.Text.Trim()), "-1").Trim());
@@ -708,8 +706,8 @@ namespace Bus.Meter
             Random clsRan = new Random();
             // The starting value is a random multiple of 2000 from 0 to 48000. The new number is
             // one more than what GetMaxValue returns for it.
-            int iPrev = clsRan.Next(25) * 2000;
-            return (int)m_clsDbOperate.GetMaxValue("Account", "AC_MeterNo", (long)iPrev) + 1;
+            int iRangeStart = clsRan.Next(25) * 2000;
+            return (int)m_clsDbOperate.GetMaxValue("Account", "AC_MeterNo", iRangeStart) + 1;
         }
 
         /// <summary> 获得表内剩余金额 </summary>

@@ -389,11 +389,11 @@ namespace Bus.Meter
         public override bool CheckNewCard(frmSellDef frmSellDef, CardEntity clsCardEntity)
         {
             int iUserId = int.Parse(frmSellDef.txtUserId.Text.Trim());
-            string fieldName3 = "AC_MeterNo";
+            string strMeterNoField = "AC_MeterNo";
             // Kind 0 passes only if the user has no enabled account of these meter kinds. Kind 1
             // passes only if the card's meter number equals the stored one. Every other kind
             // fails.
-            if (clsCardEntity.m_iCardKind == 0)
+            if (clsCardEntity.m_iCardKind == (int)COM_CARD.BUILDCARD)
             {
                 if (this.m_clsDbOperate.CheckRecord(
                     new string[] { "UserInfo", "Account", "Price", "AccountKind" },
@@ -406,11 +406,11 @@ namespace Bus.Meter
                 }
                 return true;
             }
-            if (clsCardEntity.m_iCardKind == 1)
+            if (clsCardEntity.m_iCardKind == (int)COM_CARD.PURSECARD)
             {
                 // The "-1" fallback makes this fail when no account is found.
                 if (clsCardEntity.m_iMeterNo != int.Parse(this.m_clsDbOperate.GetFieldValue(
-                    new string[] { "UserInfo", "Account", "Price", "AccountKind" }, fieldName3,
+                    new string[] { "UserInfo", "Account", "Price", "AccountKind" }, strMeterNoField,
                     new string[] { "U_Id", "AC_PriceId", "P_AccKindId", "AK_MeterId", "U_Id", "AC_Enabled" },
                     new string[] { "=", "=", "=", " in ", "=", "=" },
                     new string[] { "AC_UserId", "P_Id", "AK_Id", "(1,2,3,4,5,9,41,58)", iUserId.ToString(), "1" },
@@ -443,23 +443,23 @@ namespace Bus.Meter
             }
             // If the account kind is not found, the limit falls back to -1, so every amount is
             // refused.
-            double dAmount = double.Parse(this.m_clsDbOperate.GetFieldValue("AccountKind", "AK_LimitAmount", "AK_Name", "=", this.m_clsDbOperate.ToDbString(frmSellDef.cboAccountKind.Text.Trim()), "-1").Trim());
-            if (double.Parse(frmSellDef.txtAmount.Text.Trim()) > dAmount)
+            double dLimitAmount = double.Parse(this.m_clsDbOperate.GetFieldValue("AccountKind", "AK_LimitAmount", "AK_Name", "=", this.m_clsDbOperate.ToDbString(frmSellDef.cboAccountKind.Text.Trim()), "-1").Trim());
+            if (double.Parse(frmSellDef.txtAmount.Text.Trim()) > dLimitAmount)
             {
-                MessageBox.Show(this.m_clsIniFile.ReadFile("frmSellDef", "Message19") + dAmount.ToString(), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(this.m_clsIniFile.ReadFile("frmSellDef", "Message19") + dLimitAmount.ToString(), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return false;
             }
 
-                string[] fieldName1 = new string[3] { "UserInfo", "Account", "Price" };
-                string[] fieldName2 = new string[5] { "U_Id", "AC_PriceId", "P_AccKindId", "U_Id", "AC_Enabled" };
-                string[] fieldName3 = new string[5] {    "AC_UserId","P_Id",
+                string[] strTableNames = new string[3] { "UserInfo", "Account", "Price" };
+                string[] strFieldNames = new string[5] { "U_Id", "AC_PriceId", "P_AccKindId", "U_Id", "AC_Enabled" };
+                string[] strValues = new string[5] {    "AC_UserId","P_Id",
         AccountKindEntityCtr.NameToId(frmSellDef.cboAccountKind.Text.Trim()).ToString(),frmSellDef.txtUserId.Text.Trim(),"1" };
-                string[] fieldName4 = new string[5] { "and", "and", "and", "and", "" };
-                string[] fieldName5 = new string[5] { "=", "=", "=", "=", "=" };
-                int iTemp = int.Parse(this.m_clsDbOperate.GetFieldValue(fieldName1, "AC_Id", fieldName2, fieldName5, fieldName3, fieldName4, "-1"));
+                string[] strLogics = new string[5] { "and", "and", "and", "and", "" };
+                string[] strRelations = new string[5] { "=", "=", "=", "=", "=" };
+                int iAccountId = int.Parse(this.m_clsDbOperate.GetFieldValue(strTableNames, "AC_Id", strFieldNames, strRelations, strValues, strLogics, "-1"));
                 // The "1900-1-1" fallback lets any begin date pass when the account has no end
                 // date yet.
-                DateTime dtTemp = DateTime.Parse(this.m_clsDbOperate.GetFieldValue(fieldName1, "AC_EndDate", fieldName2, fieldName5, fieldName3, fieldName4, "1900-1-1"));
+                DateTime dtTemp = DateTime.Parse(this.m_clsDbOperate.GetFieldValue(strTableNames, "AC_EndDate", strFieldNames, strRelations, strValues, strLogics, "1900-1-1"));
                 // The new period must be at least one day long, and it must not start before the
                 // current stored end date.
                 if (frmSellDef.dtpBeginDate.Value.Date >= frmSellDef.dtpEndDate.Value.Date)
@@ -530,17 +530,17 @@ namespace Bus.Meter
                 CardEntity.m_clsMeterPara4.m_clsWritePara.m_iSavingNo = clsDetailEntity.SavingNo;
             }
 
-            string[] fieldName1 = new string[3] { "UserInfo", "Account", "Price" };
-                string[] fieldName2 = new string[5] { "U_Id", "AC_PriceId", "P_AccKindId", "U_Id", "AC_Enabled" };
-                string[] fieldName3 = new string[5] {    "AC_UserId","P_Id",
+            string[] strTableNames = new string[3] { "UserInfo", "Account", "Price" };
+                string[] strFieldNames = new string[5] { "U_Id", "AC_PriceId", "P_AccKindId", "U_Id", "AC_Enabled" };
+                string[] strValues = new string[5] {    "AC_UserId","P_Id",
         AccountKindEntityCtr.NameToId(frmSellDef.cboAccountKind.Text.Trim()).ToString(),frmSellDef.txtUserId.Text.Trim(),"1" };
-                string[] fieldName4 = new string[5] { "and", "and", "and", "and", "" };
-                string[] fieldName5 = new string[5] { "=", "=", "=", "=", "=" };
-                int iTemp = int.Parse(this.m_clsDbOperate.GetFieldValue(fieldName1, "AC_Id", fieldName2, fieldName5, fieldName3, fieldName4, "-1"));
+                string[] strLogics = new string[5] { "and", "and", "and", "and", "" };
+                string[] strRelations = new string[5] { "=", "=", "=", "=", "=" };
+                int iAccountId = int.Parse(this.m_clsDbOperate.GetFieldValue(strTableNames, "AC_Id", strFieldNames, strRelations, strValues, strLogics, "-1"));
                 // The new end date is written to the account while the card entity is being built.
                 // The sale screens build it inside their transaction, so a card write that fails
                 // rolls the date back with the sale.
-                this.m_clsDbOperate.UpdateRecord("Account", "AC_EndDate", this.m_clsDbOperate.ToDbDateTime(dtETime.ToString()), "AC_Id", "=", iTemp.ToString());
+                this.m_clsDbOperate.UpdateRecord("Account", "AC_EndDate", this.m_clsDbOperate.ToDbDateTime(dtETime.ToString()), "AC_Id", "=", iAccountId.ToString());
 
 
                 return CardEntity;
@@ -571,9 +571,9 @@ namespace Bus.Meter
                 // A random start of 0 to 48000 in steps of 2000 is passed to GetMaxValue. A user
                 // without an enabled account of these meter kinds gets one more than the value it
                 // returns.
-                int iMeterNo = random.Next(25) * 2000;
+                int iRangeStart = random.Next(25) * 2000;
 
-                return (int)this.m_clsDbOperate.GetMaxValue("Account", "AC_MeterNo", iMeterNo) + 1;
+                return (int)this.m_clsDbOperate.GetMaxValue("Account", "AC_MeterNo", iRangeStart) + 1;
            
         }
 
@@ -605,14 +605,14 @@ namespace Bus.Meter
                         AccountEntity.UserId = -1;
                     }
                 }
-                string[] fieldName1 = new string[3] { "UserInfo", "Account", "Price" };
-                string[] fieldName2 = new string[5] { "U_Id", "AC_PriceId", "P_AccKindId", "U_Id", "AC_Enabled" };
-                string[] fieldName3 = new string[5] { "AC_UserId","P_Id",iAccKindId.ToString(),AccountEntity.UserId.ToString(),"1" };
-                string[] fieldName4 = new string[5] { "and", "and", "and", "and", "" };
-                string[] fieldName5 = new string[5] { "=", "=", "=", "=", "=" };
+                string[] strTableNames = new string[3] { "UserInfo", "Account", "Price" };
+                string[] strFieldNames = new string[5] { "U_Id", "AC_PriceId", "P_AccKindId", "U_Id", "AC_Enabled" };
+                string[] strValues = new string[5] { "AC_UserId","P_Id",iAccKindId.ToString(),AccountEntity.UserId.ToString(),"1" };
+                string[] strLogics = new string[5] { "and", "and", "and", "and", "" };
+                string[] strRelations = new string[5] { "=", "=", "=", "=", "=" };
 
-                AccountEntity.Id = int.Parse(this.m_clsDbOperate.GetFieldValue(fieldName1, "AC_Id", fieldName2, fieldName5, fieldName3, fieldName4, "-1"));
-                AccountEntity.PriceId = int.Parse(this.m_clsDbOperate.GetFieldValue(fieldName1, "P_Id", fieldName2, fieldName5, fieldName3, fieldName4, "-1"));
+                AccountEntity.Id = int.Parse(this.m_clsDbOperate.GetFieldValue(strTableNames, "AC_Id", strFieldNames, strRelations, strValues, strLogics, "-1"));
+                AccountEntity.PriceId = int.Parse(this.m_clsDbOperate.GetFieldValue(strTableNames, "P_Id", strFieldNames, strRelations, strValues, strLogics, "-1"));
                 AccountEntity.MeterNo = clsCardEntity.m_iMeterNo;
 
                 using (DbDataReader clsDbDataReader = m_clsDbOperate.GetRecord("Account", "*", "AC_Id", "=", AccountEntity.Id.ToString(), "order by  AC_Id"))
@@ -813,7 +813,7 @@ namespace Bus.Meter
             frmCardDef.lstvCardInfo.Items.Clear();
             switch (clsCardEntity.m_iCardKind)
             {
-                case 0:   //建档卡
+                case (int)COM_CARD.BUILDCARD:   //建档卡
                     {
                         ListViewItem listViewItem1 = frmCardDef.lstvCardInfo.Items.Add(this.m_clsIniFile.ReadFile("CardKind", "CardKind").Trim());
                         listViewItem1.SubItems.Add(this.m_clsIniFile.ReadFile("CardKind", "NewCard").Trim());

@@ -677,7 +677,7 @@ namespace Bus.Meter
 
             // Kind 0 is a blank card. It can be sold only while the user has no enabled account of
             // these meter kinds.
-            if (clsCardEntity.m_iCardKind == 0)
+            if (clsCardEntity.m_iCardKind == (int)COM_CARD.BUILDCARD)
             {
                 if (m_clsDbOperate.CheckRecord(strTableNames, strFieldNames, strRelations, strValues, strLogics))//判断用户个人信息表中是否有该客户的信息
                 {
@@ -688,7 +688,7 @@ namespace Bus.Meter
                     return true;
                 }
             }
-            else if (clsCardEntity.m_iCardKind == 1)
+            else if (clsCardEntity.m_iCardKind == (int)COM_CARD.PURSECARD)
             {
                 // Kind 1 is a user card. It has to carry the same meter number as the user's
                 // enabled account. When there is no such account the lookup returns -1, which is
@@ -761,7 +761,7 @@ namespace Bus.Meter
         {
             CardEntity clsCardEntity = new CardEntity();
             clsCardEntity.m_iMeterNo = iMeterNo; ;
-            clsCardEntity.m_iCardKind = 1;
+            clsCardEntity.m_iCardKind = (int)COM_CARD.PURSECARD;
             // Both lookups go by the account-kind name shown on the form. A missing name gives -1.
             clsCardEntity.m_iOperateBlock = int.Parse(m_clsDbOperate.GetFieldValue("AccountKind",
                                                                                 "AK_Block",
@@ -831,8 +831,8 @@ namespace Bus.Meter
             // number in that range plus one. A new Random is created on each call.
             Random rnd = new Random();
             //仪表号按2000分段，随机选取一个段
-            int RowNum = rnd.Next(25) * 2000;//0~24乘以2000
-            return (int)m_clsDbOperate.GetMaxValue("Account", "AC_MeterNo", RowNum) + 1; //帐户表最大(RowNum~RowNum + 2000)卡号
+            int iRangeStart = rnd.Next(25) * 2000;//0~24乘以2000
+            return (int)m_clsDbOperate.GetMaxValue("Account", "AC_MeterNo", iRangeStart) + 1; //帐户表最大(iRangeStart~iRangeStart + 2000)卡号
         }
 
         /// <summary>

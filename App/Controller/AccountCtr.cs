@@ -92,7 +92,7 @@ namespace App.Controller
         protected override void SetFormView()
         {
             int iAccKindId;
-            string str;
+            string sPriceName;
 
             // Nothing can be loaded until an account kind is selected, for example when the
             // AccountKind table is empty.
@@ -129,10 +129,10 @@ namespace App.Controller
                 // are locked, so a second account of the same kind cannot be opened here.
                 if(dbReader.Read())
                 {
-                    str=dbReader["P_Name"].ToString().Trim();
+                    sPriceName=dbReader["P_Name"].ToString().Trim();
                     // IndexOf returns -1 if that price is no longer an enabled option, which
                     // leaves the combo box with no selection.
-                    m_frmSellDef.cboPriceKind.SelectedIndex=m_frmSellDef.cboPriceKind.Items.IndexOf(str.Trim()); 
+                    m_frmSellDef.cboPriceKind.SelectedIndex=m_frmSellDef.cboPriceKind.Items.IndexOf(sPriceName.Trim()); 
                     m_frmSellDef.cboPriceKind.Enabled=false; 
                     m_frmSellDef.btnWrite.Enabled =false;
                     m_frmSellDef.txtMeterSn.Enabled=false;
@@ -599,7 +599,6 @@ namespace App.Controller
                 nacUserInfo = GetUserInfoEntity();
                 DetailEntity bdSTDetail;
                 double storedAmount;
-                int ct;
 
                 // This is a second detail built from the same form values. It is only used to fill
                 // the card, so the stored amount is taken off what the card receives while
@@ -626,8 +625,7 @@ namespace App.Controller
                 {
                     // A ratio that does not parse falls back to 1. The earlier checks already
                     // require a positive integer, so this is only reached on unexpected input.
-                    ct = int.Parse(m_frmSellDef.txtCT.Text);
-                    bdSTDetail.CTRate = ct;
+                    bdSTDetail.CTRate = int.Parse(m_frmSellDef.txtCT.Text);
                 }
                 catch (Exception)
                 {

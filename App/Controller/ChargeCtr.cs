@@ -309,7 +309,7 @@ namespace App.Controller
                 }
 
                 //如果写入卡不是电量卡电表，则不能进行写入
-                if (objCardEntity.m_iCardKind != 1)
+                if (objCardEntity.m_iCardKind != (int)COM_CARD.PURSECARD)
                 {
                     MessageBox.Show(m_clsIniFile.ReadFile("frmSellDef", "Message22").Trim(), "",
                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -359,8 +359,7 @@ namespace App.Controller
 
                 //得到购电明细记录
                 objDetailEntity = GetDetailEntity();
-                int ctRate = int.Parse(m_frmSellDef.txtCT.Text);// write ctrate to Detail table
-                objDetailEntity.CTRate = ctRate;
+                objDetailEntity.CTRate = int.Parse(m_frmSellDef.txtCT.Text);// write ctrate to Detail table
 
                 try
                 {

@@ -68,7 +68,7 @@ namespace App.Controller
 
 			m_frmDeviceMgt.btnOk.Click     += new EventHandler(this.btnOk_Click);
 			m_frmDeviceMgt.btnExit.Click   += new EventHandler(this.btnCancel_Click);
-			m_frmDeviceMgt.Load            += new EventHandler(this.m_frmLogin_Load);
+			m_frmDeviceMgt.Load            += new EventHandler(this.m_frmDeviceMgt_Load);
 			m_frmDeviceMgt.lstvMeter.ItemChecked += new ItemCheckedEventHandler(lstvMeter_ItemChecked);
 
 			m_frmDeviceMgt.rdoT5557.CheckedChanged      += new EventHandler(this.Radio_CheckedChanged);
@@ -181,7 +181,7 @@ namespace App.Controller
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void m_frmLogin_Load(object sender,EventArgs e)
+		private void m_frmDeviceMgt_Load(object sender,EventArgs e)
 		{
 			// A load failure is reported, but the window still opens with whatever was set before
 			// the error.

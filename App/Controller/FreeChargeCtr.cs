@@ -204,13 +204,13 @@ namespace App.Controller
             clsDetailEntity.Balance = double.Parse(m_frmSellDef.txtBalance.Text.Trim());
             clsDetailEntity.LastBalance = double.Parse(m_frmSellDef.txtLastBalance.Text.Trim());
 
-            double dbTemp;
-            dbTemp = double.Parse(m_clsDbOperate.GetFieldValue("Price",
+            double dbBase1;
+            dbBase1 = double.Parse(m_clsDbOperate.GetFieldValue("Price",
                 "P_Base1","P_Name","=",
                 m_clsDbOperate.ToDbString(m_frmSellDef.cboPriceKind.Text.Trim()),"-1"));
             // Each price column is looked up by the price name in cboPriceKind and multiplied by
             // the amount typed in.
-            clsDetailEntity.BaseMoney = dbTemp * double.Parse(m_frmSellDef.txtAmount.Text.Trim());
+            clsDetailEntity.BaseMoney = dbBase1 * double.Parse(m_frmSellDef.txtAmount.Text.Trim());
             
             double dbPriceRate;
             dbPriceRate = double.Parse(m_clsDbOperate.GetFieldValue("Price",
@@ -220,7 +220,7 @@ namespace App.Controller
             // with P_Base1 0.5, a rate of 120 and an amount of 100, the result is 0.5 × 0.2 × 100
             // = 10.
             clsDetailEntity.PriceRateMoney = 
-                dbTemp * (dbPriceRate/100 - 1) * double.Parse(m_frmSellDef.txtAmount.Text.Trim());
+                dbBase1 * (dbPriceRate/100 - 1) * double.Parse(m_frmSellDef.txtAmount.Text.Trim());
             
             double dbOther1;
             dbOther1 = double.Parse(m_clsDbOperate.GetFieldValue("Price",
@@ -248,17 +248,17 @@ namespace App.Controller
         {
             try
             {
-                double aa;
-                int bb;
+                double dAmount;
+                int ct;
                 try
                 {
-                    aa = double.Parse(m_frmSellDef.txtAmount.Text.Trim());
+                    dAmount = double.Parse(m_frmSellDef.txtAmount.Text.Trim());
                     // When the CT ratio is not 1, the amount must be a whole multiple of it. For
                     // example, with a ratio of 40, an amount of 160 passes, but 150 fails because
                     // (int)(150/40)*40 = 120.
-                    if ((bb = int.Parse(m_frmSellDef.txtCT.Text)) != 1)
+                    if ((ct = int.Parse(m_frmSellDef.txtCT.Text)) != 1)
                     {
-                        if ((int)(aa / bb) * bb != aa)
+                        if ((int)(dAmount / ct) * ct != dAmount)
                         {
                             MessageBox.Show("有变比的表，购买量须整除变比，请重瓣输入。");
                             return;
@@ -309,7 +309,7 @@ namespace App.Controller
                 }
 
                 // Only a card of kind 1 is accepted for a grant.
-                if (clsCardEntity.m_iCardKind != 1)
+                if (clsCardEntity.m_iCardKind != (int)Bus.Entity.COM_CARD.PURSECARD)
                 {
                     System.Windows.Forms.MessageBox.Show(
                         m_clsIniFile.ReadFile("frmSellDef","Message22").Trim(),"",
@@ -362,14 +362,14 @@ namespace App.Controller
                 // This second entity is built from the base values plus the amount and money typed
                 // in. It is used only to build the card data, while clsDetailEntity is the row
                 // that is saved.
-                Bus.Entity.DetailEntity clsDetailEntity0 = new Bus.Entity.DetailEntity();
-                clsDetailEntity0 = base.GetDetailEntity();
-                clsDetailEntity0.ChargeAmount += double.Parse(m_frmSellDef.txtAmount.Text.Trim());
-                clsDetailEntity0.ChargeMoney += double.Parse(m_frmSellDef.txtMoney.Text.Trim());
-                clsDetailEntity0.NewFlag = true;
+                Bus.Entity.DetailEntity clsCardDetailEntity = new Bus.Entity.DetailEntity();
+                clsCardDetailEntity = base.GetDetailEntity();
+                clsCardDetailEntity.ChargeAmount += double.Parse(m_frmSellDef.txtAmount.Text.Trim());
+                clsCardDetailEntity.ChargeMoney += double.Parse(m_frmSellDef.txtMoney.Text.Trim());
+                clsCardDetailEntity.NewFlag = true;
                 // The write goes ahead only when this entity's KindId is 16. Any other value stops
                 // the grant before anything is saved or written.
-                if (clsDetailEntity0.KindId != 16)
+                if (clsCardDetailEntity.KindId != 16)
                 {
                     System.Windows.Forms.MessageBox.Show(
                         m_clsIniFile.ReadFile("frmSellDef", "Message61").Trim(), "",
@@ -387,7 +387,7 @@ namespace App.Controller
                     // This replaces the entity read from the card. Its meter number is passed on,
                     // so the data written goes back to the same meter. It is built inside the
                     // transaction, as a meter may update the account meanwhile.
-                    clsCardEntity = clsMeterVariable.GetCardEntity(m_frmSellDef, clsDetailEntity0, clsCardEntity.m_iMeterNo);
+                    clsCardEntity = clsMeterVariable.GetCardEntity(m_frmSellDef, clsCardDetailEntity, clsCardEntity.m_iMeterNo);
                     Bus.Entity.DetailEntityCtr.Insert(clsDetailEntity);
                     Bus.Entity.OperatorEntityCtr.Insert(Bus.Entity.OperatorEntityCtr.CurOperator.Id, clsDetailEntity.KindId);
                     // The write is retried for as long as the operator answers Yes. Answering No

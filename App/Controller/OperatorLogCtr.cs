@@ -150,23 +150,23 @@ namespace App.Controller
 				string[] sValue ={"DK_Id", "O_Id", this.m_clsDbOperate.ToDbDateTime(sDateBegin), this.m_clsDbOperate.ToDbDateTime(sDateEnd)};
 				string[] sAndOr ={"and", "and", "and", ""};
 				string[] sRelation ={"=", "=", ">", "<"};
-				string sTotal;
+				string sOther;
 				if(this.m_frmOperLog.cboOperator.SelectedIndex==0)
 				{
-					sTotal = "order by OL_Id";
+					sOther = "order by OL_Id";
 				}
 				else
 				{
 					// The operator filter is added to the tail text ahead of the ordering, and the
 					// name passes through ToDbString.
-					sTotal = "and O_Name = "+this.m_clsDbOperate.ToDbString(this.m_frmOperLog.cboOperator.Text.Trim())+" order by OL_Id";
+					sOther = "and O_Name = "+this.m_clsDbOperate.ToDbString(this.m_frmOperLog.cboOperator.Text.Trim())+" order by OL_Id";
 				}
 
 				// The button is disabled while rows load, because DoEvents below lets further
 				// clicks be handled in the middle of the loop.
 				this.m_frmOperLog.btnQuery.Enabled = false;
 				this.m_frmOperLog.lstvOperLog.Items.Clear();
-				using(DbDataReader dbReader = this.m_clsDbOperate.GetRecord(sTable, sField, sField_2, sRelation, sValue, sAndOr, sTotal))
+				using(DbDataReader dbReader = this.m_clsDbOperate.GetRecord(sTable, sField, sField_2, sRelation, sValue, sAndOr, sOther))
 				{
 					while(dbReader.Read())
 					{

@@ -119,8 +119,7 @@ namespace App.Controller
             {
                 // The customer kind comes from the ini CustomerInfo section, "0" by default. It
                 // decides the detail ordering and the extra form setup.
-                int i = int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim());
-                Customer_Base clsCustomer = CustomerFactoty.Create(i);
+                Customer_Base clsCustomer = CustomerFactoty.Create(int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim()));
 
                 m_frmSellDef.lstvDetail.Tag = clsCustomer.GetOrderFieldForDetail();
                 clsCustomer.SetFormView(m_frmSellDef);
@@ -135,10 +134,10 @@ namespace App.Controller
                 string[] sRelationSqlString1 = { "and", "and", "and", "and", "and", "" };
                 string[] sFldValueKind1 ={ "=", "=", "=", "=", "=", "in" };
 
-                string sSqlString_y = clsCustomer.GetOrderFieldForDetail();
+                string sSqlString1 = clsCustomer.GetOrderFieldForDetail();
 
                 using (System.Data.Common.DbDataReader dr = m_clsDbOperate.GetRecord(
-                saTableName1, saFldName1, saRelation1, sFldValueKind1, saFldValue1, sRelationSqlString1, sSqlString_y))
+                saTableName1, saFldName1, saRelation1, sFldValueKind1, saFldValue1, sRelationSqlString1, sSqlString1))
                 {
                     // Rows go to the change-meter list only. That list is cleared first, so
                     // repeated calls do not duplicate entries.
@@ -360,13 +359,13 @@ namespace App.Controller
         /// Builds the account entity for one account kind from card data. The meter type is looked
         /// up by AK_Name, and an unknown name yields "-1" passed to MeterFactoty.Create.
         /// </summary>
-        private AccountEntity GetAccountEntity(CardEntity clsCardEntity, string sAccountName)
+        private AccountEntity GetAccountEntity(CardEntity clsCardEntity, string sAccountKindName)
         {
             AccountEntity clsAccountEntity = new AccountEntity();
             int iAccountMeterKindId =
-               int.Parse(m_clsDbOperate.GetFieldValue("AccountKind", "AK_MeterId", "AK_Name", "=", m_clsDbOperate.ToDbString(sAccountName.Trim()), "-1"));
+               int.Parse(m_clsDbOperate.GetFieldValue("AccountKind", "AK_MeterId", "AK_Name", "=", m_clsDbOperate.ToDbString(sAccountKindName.Trim()), "-1"));
 
-            int iAccountKindId = AccountKindEntityCtr.NameToId(sAccountName.Trim());
+            int iAccountKindId = AccountKindEntityCtr.NameToId(sAccountKindName.Trim());
 
             Meter_Base MeterInfo = MeterFactoty.Create(iAccountMeterKindId);
             clsAccountEntity = MeterInfo.GetAccountEntity(clsCardEntity, iAccountKindId);
@@ -392,8 +391,7 @@ namespace App.Controller
             string[] sFldValueKind ={ "=", "=", "=", "=", "=", "in", "=" };
 
 
-            int i = int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim());
-            Customer_Base clsCustomer = CustomerFactoty.Create(i);
+            Customer_Base clsCustomer = CustomerFactoty.Create(int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim()));
 
             string sSqlString = clsCustomer.GetOrderFieldForDetail();
 
@@ -477,12 +475,12 @@ namespace App.Controller
             // day count is negative.
             TimeSpan ts = new TimeSpan();
             ts = m_frmSellDef.dtpEndDate.Value.Date - m_frmSellDef.dtpBeginDate.Value.Date;//相差天数
-            int i = ts.Days;
+            int iDays = ts.Days;
             // The day count only becomes the amount when both pickers are visible. It then reuses
             // the amount handler with null KeyEventArgs, which that handler never reads.
             if (m_frmSellDef.dtpBeginDate.Visible && m_frmSellDef.dtpEndDate.Visible)
             {
-                m_frmSellDef.txtAmount.Text = i.ToString();
+                m_frmSellDef.txtAmount.Text = iDays.ToString();
                 txtAmount_KeyUp(sender, null);
             }
         }
@@ -575,8 +573,7 @@ namespace App.Controller
                 // through to PrintInvoice unchanged.
                 if (MessageBox.Show(m_clsIniFile.ReadFile("frmSellDef", "Message33"), "", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    int i = int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim());
-                    Customer_Base clsCustomer = CustomerFactoty.Create(i);
+                    Customer_Base clsCustomer = CustomerFactoty.Create(int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim()));
 
 
                     clsCustomer.PrintInvoice(userId, PriceId,
@@ -645,7 +642,7 @@ namespace App.Controller
                 }
 
                 // Only cards whose m_iCardKind is 1 go on to the account lookup.
-                if (_CardData.m_iCardKind != 1)
+                if (_CardData.m_iCardKind != (int)COM_CARD.PURSECARD)
                 {
                     MessageBox.Show(m_clsIniFile.ReadFile("frmSellDef", "Message22").Trim(), "",
                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -858,8 +855,7 @@ namespace App.Controller
                         string[] sFldValueKind1 ={ "=", "=", "=", "=", "=", "in", "=" };
 
 
-                        int i = int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim());
-                        Customer_Base clsCustomer = CustomerFactoty.Create(i);
+                        Customer_Base clsCustomer = CustomerFactoty.Create(int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim()));
 
                         string sSqlString = clsCustomer.GetOrderFieldForDetail();
 
@@ -947,12 +943,10 @@ namespace App.Controller
                 DateTime dtNowYear = DateTime.Parse(sNowYear);
 
                 double dbTotalSum;
-                // Although named dbSquare, this holds the price's P_Ton1 value. dbStep holds
-                // P_Ton2. They are passed to GetAmount in that order.
-                double dbSquare =
+                double dbTon1 =
                     double.Parse(m_clsDbOperate.GetFieldValue("Price", "P_Ton1", "P_Name", "=", m_clsDbOperate.ToDbString(m_frmSellDef.cboPriceKind.Text.Trim()), "0"));
 
-                double dbStep =
+                double dbTon2 =
                     double.Parse(m_clsDbOperate.GetFieldValue("Price", "P_Ton2", "P_Name", "=", m_clsDbOperate.ToDbString(m_frmSellDef.cboPriceKind.Text.Trim()), "0"));
 
 
@@ -996,7 +990,7 @@ namespace App.Controller
                 // First pass uses only the entered money. Its result is kept only when the balance
                 // label is hidden. dbBalanceAmount is an out argument and is only shown after the
                 // second pass.
-                double dbAmount = meter.GetAmount(m_frmSellDef, dbSquare, dbStep, dbTotalSum, dbMoney, dbPrice1, dbPrice2, dbPrice3, out dbBalanceAmount);
+                double dbAmount = meter.GetAmount(m_frmSellDef, dbTon1, dbTon2, dbTotalSum, dbMoney, dbPrice1, dbPrice2, dbPrice3, out dbBalanceAmount);
 
                 // Rounded to a whole number with "F0". For example, 12.6 shows as "13".
                 m_frmSellDef.txtAmount.Text = dbAmount.ToString("F0").Trim(); //购气量健康卡去掉小数
@@ -1020,8 +1014,7 @@ namespace App.Controller
                     string[] sFldValueKind1 ={ "=", "=", "=", "=", "=", "in", "=" };
 
 
-                    int i = int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim());
-                    Customer_Base clsCustomer = CustomerFactoty.Create(i);
+                    Customer_Base clsCustomer = CustomerFactoty.Create(int.Parse(m_clsIniFile.ReadFile("CustomerInfo", "CustomerKind", "0").Trim()));
 
                     string sSqlString = clsCustomer.GetOrderFieldForDetail();
 
@@ -1047,7 +1040,7 @@ namespace App.Controller
                     // shown is what money plus balance buys. It also fills dbBalanceAmount, which
                     // becomes the new balance. It overwrites the amount set just above, unrounded
                     // this time.
-                    dbAmount = meter.GetAmount(m_frmSellDef, dbSquare, dbStep, dbTotalSum, dbMoney + dbBalance, dbPrice1, dbPrice2, dbPrice3, out dbBalanceAmount);
+                    dbAmount = meter.GetAmount(m_frmSellDef, dbTon1, dbTon2, dbTotalSum, dbMoney + dbBalance, dbPrice1, dbPrice2, dbPrice3, out dbBalanceAmount);
                     m_frmSellDef.txtBalance.Text = dbBalanceAmount.ToString("F2");                        
                     m_frmSellDef.txtAmount.Text = dbAmount.ToString();
                 }
@@ -1073,7 +1066,7 @@ namespace App.Controller
                 }
                 else
                 {
-                    e.KeyChar = (char)((int)'\0');
+                    e.KeyChar = '\0';
                 }
 
             }
@@ -1096,7 +1089,7 @@ namespace App.Controller
                 { }
                 else
                 {
-                    e.KeyChar = (char)((int)'\0');
+                    e.KeyChar = '\0';
                 }
                 // Either separator is entered as the decimal separator the amounts are parsed with.
                 if ((e.KeyChar == '.') || (e.KeyChar == ','))
@@ -1116,7 +1109,7 @@ namespace App.Controller
                 {
                     if (e.KeyChar == ',')
                     {
-                        e.KeyChar = (char)((int)'\0');
+                        e.KeyChar = '\0';
                         return;
                     }
 
@@ -1125,7 +1118,7 @@ namespace App.Controller
                 {
                     if (e.KeyChar == '.')
                     {
-                        e.KeyChar = (char)((int)'\0');
+                        e.KeyChar = '\0';
                         return;
                     }
 
@@ -1134,25 +1127,25 @@ namespace App.Controller
                 //如果已包含小数分隔符，则其它小数分隔符都无效
                 if ((tb.Text.IndexOf(e.KeyChar) < 0) && (e.KeyChar == '.') && (tb.Text.IndexOf(',') >= 0))
                 {
-                    e.KeyChar = (char)((int)'\0');
+                    e.KeyChar = '\0';
                     return;
                 }
 
                 if ((tb.Text.IndexOf(e.KeyChar) < 0) && (e.KeyChar == ',') && (tb.Text.IndexOf('.') >= 0))
                 {
-                    e.KeyChar = (char)((int)'\0');
+                    e.KeyChar = '\0';
                     return;
                 }
 
                 //无效的输入
                 if ((e.KeyChar == '.') && (tb.Text.Trim().Length <= 0))
                 {
-                    e.KeyChar = (char)((int)'\0');
+                    e.KeyChar = '\0';
                     return;
                 }
                 if ((e.KeyChar == ',') && (tb.Text.Trim().Length <= 0))
                 {
-                    e.KeyChar = (char)((int)'\0');
+                    e.KeyChar = '\0';
                     return;
                 }
 
@@ -1195,8 +1188,8 @@ namespace App.Controller
 
                 // A missing user reads as status "0". That fails the 1 or 2 check and reports
                 // Message55, not the not-found message.
-                int i = int.Parse(m_clsDbOperate.GetFieldValue("UserInfo", "U_Status", "U_Id", "=", iNewUserId.ToString().Trim(), "0").Trim());
-                if (i != 1 && i != 2)
+                int iUserStatus = int.Parse(m_clsDbOperate.GetFieldValue("UserInfo", "U_Status", "U_Id", "=", iNewUserId.ToString().Trim(), "0").Trim());
+                if (iUserStatus != 1 && iUserStatus != 2)
                 {
                     System.Windows.Forms.MessageBox.Show(m_clsIniFile.ReadFile("frmSellDef", "Message55"), "",
                             MessageBoxButtons.OK, MessageBoxIcon.Asterisk);

@@ -100,8 +100,8 @@ namespace App.Controller
 			m_frmUserDef.chkIsPublish.Text		= m_clsIniFile.ReadFile("frmUserDef", "chkIsPublish").Trim();
 
 			int iKind = int.Parse(m_clsIniFile.ReadFile("CustomerInfo","CustomerKind","0").Trim()); 
-			Customer_Base userInfo	= CustomerFactoty.Create(iKind);
-			userInfo.SetFormView(this.m_frmUserDef);
+			Customer_Base clsCustomer	= CustomerFactoty.Create(iKind);
+			clsCustomer.SetFormView(this.m_frmUserDef);
 		}
 		protected virtual bool	CheckText()
 		{
@@ -399,12 +399,12 @@ namespace App.Controller
 				}
 			
 				m_iAreaId							= (int)record["U_AreaId"];
-				m_frmUserDef.txtName.Text			= (string)record["U_Name"].ToString().Trim();
-				m_frmUserDef.txtAddress.Text		= (string)record["U_Address"].ToString().Trim();
+				m_frmUserDef.txtName.Text			= record["U_Name"].ToString().Trim();
+				m_frmUserDef.txtAddress.Text		= record["U_Address"].ToString().Trim();
 				m_frmUserDef.txtSquare.Text			= double.Parse(record["U_Square"].ToString().Trim()).ToString();
-				m_frmUserDef.txtPaperwork.Text		= (string)record["U_Paperwork"].ToString().Trim();
-				m_frmUserDef.txtPhone.Text			= (string)record["U_Phone"].ToString().Trim();
-				m_frmUserDef.txtRemark.Text			= (string)record["U_Remark"].ToString().Trim();
+				m_frmUserDef.txtPaperwork.Text		= record["U_Paperwork"].ToString().Trim();
+				m_frmUserDef.txtPhone.Text			= record["U_Phone"].ToString().Trim();
+				m_frmUserDef.txtRemark.Text			= record["U_Remark"].ToString().Trim();
 				iStatus								= (int)record["U_Status"];
 			}
 
@@ -412,7 +412,7 @@ namespace App.Controller
 			{
 				while (record.Read())
 				{
-					m_frmUserDef.cboArea.Items.Add((string)record["A_Name"].ToString().Trim());
+					m_frmUserDef.cboArea.Items.Add(record["A_Name"].ToString().Trim());
 				}
 			}
 			if (m_frmUserDef.cboArea.Items.Count > 0)

@@ -225,7 +225,7 @@ namespace App.Controller
                                               "O_Name",
                                               "O_Id",
                                               "=",
-                                              m_frmOperDef.txtId.Text.ToString(),
+                                              m_frmOperDef.txtId.Text,
                                               ""))
             {
                 if(m_clsDbOperate.CheckRecord("Operator",
